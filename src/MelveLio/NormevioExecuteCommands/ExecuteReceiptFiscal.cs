@@ -1,0 +1,23 @@
+using Brarovo.Front.Api.MelveLio.NormevioCashRegisterTypes;
+
+namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
+{
+    /// <summary>
+    /// Opens a fiscal receipt for the given operator with the chosen format and print type.
+    /// </summary>
+    internal sealed class ExecuteReceiptFiscal
+    {
+        internal static void Open(FPcore fPcore, decimal operNum, string operPass, OptionReceiptFormat optionReceiptFormat, OptionFiscalRcpPrintType optionFiscalRcpPrintType)
+        {
+            fPcore.Do("OpenReceipt",
+                new object[]
+                {
+                    "OperNum", operNum,
+                    "OperPass", operPass,
+                    "OptionReceiptFormat", optionReceiptFormat,
+                    "OptionFiscalRcpPrintType", optionFiscalRcpPrintType,
+                }
+            );
+        }
+    }
+}
