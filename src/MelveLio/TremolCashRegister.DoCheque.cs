@@ -133,7 +133,7 @@ namespace Brarovo.Front.Api.MelveLio
             PluginContext.Log.Info("DoOpenSession :: opening session...");
             // The shift is opened only in local storage with number 0; the register itself is not
             // contacted.
-            PluginHelpers.TremolStorage.OpenShift(ShiftNumber: 0);
+            PluginHelpers.TremolStorage.OpenShift(shiftNum: 0);
             PluginContext.Log.Info("DoOpenSession ::  session opened.");
         }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Brarovo.Front.Api.Data.Device.Requests;
 using Brarovo.Front.Api.Data.Device.Results;
 using Brarovo.Front.Api.Data.Payments;
 

@@ -1,0 +1,117 @@
+// Stand-in for the Brarovo Front itself: a plain in-memory host behind PluginContext. The program
+// that loads a plug-in (the example, the tests) sets it up: terminal culture, data folder, orders,
+// payment types, printers and report documents. Printing writes the document's markup out and keeps
+// it. Its licence server always refuses, so RegisterCashRegisterFactory throws.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reactive.Subjects;
+using System.Xml.Linq;
+using Brarovo.Front.Api.Attributes;
+using Brarovo.Front.Api.Data;
+using Brarovo.Front.Api.Data.Device;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Api.Data.Payments;
+using Brarovo.Front.Api.Data.Print;
+using Brarovo.Front.Api.Devices;
+using Brarovo.Front.Api.Exceptions;
+
+namespace Brarovo.Front.Api
+{
+    public class Front : IOperationService, INotificationService, IIntegrationService
+    {
+        private readonly Subject<Tuple<CultureInfo, CultureInfo>> cultureChanged = new Subject<Tuple<CultureInfo, CultureInfo>>();
+
+        public Front(string dataFolder)
+        {
+            DataFolder = dataFolder;
+        }
+
+        public ConsoleLog Log { get; } = new ConsoleLog();
+        public string DataFolder { get; set; }
+        public HostTerminalSettings TerminalSettings { get; set; } = new HostTerminalSettings { Culture = CultureInfo.InvariantCulture, UICulture = CultureInfo.InvariantCulture };
+        public Terminal Terminal { get; set; } = new Terminal { Name = "Terminal 1" };
+        public Restaurant Restaurant { get; set; } = new Restaurant();
+        public Dictionary<Guid, IOrder> Orders { get; } = new Dictionary<Guid, IOrder>();
+        public List<IPaymentType> PaymentTypes { get; } = new List<IPaymentType>();
+        public List<IProduct> Products { get; } = new List<IProduct>();
+        public IPrinterRef ReceiptPrinter { get; set; } = new PrinterRef { Name = "Receipt printer" };
+        public IPrinterRef BillPrinter { get; set; } = new PrinterRef { Name = "Bill printer" };
+        public IPrinterRef ReportPrinter { get; set; } = new PrinterRef { Name = "Report printer" };
+        /// <summary>Report documents (X_REPORT, Z_REPORT, ...) by id; each request gets a copy.</summary>
+        public Dictionary<string, XElement> ReportDocuments { get; } = new Dictionary<string, XElement>();
+        public List<Tuple<IPrinterRef, Document>> Printed { get; } = new List<Tuple<IPrinterRef, Document>>();
+        public string ShutdownReason { get; private set; }
+        public bool ShutdownRequested { get; private set; }
+
+        public void Shutdown(string reason)
+        {
+            ShutdownRequested = true;
+            ShutdownReason = reason;
+            Log.Info("Front :: plug-in asked for shutdown.");
+        }
+
+        /// <summary>The terminal's culture changes; subscribers get the new pair.</summary>
+        public void ChangeCulture(CultureInfo culture, CultureInfo uiCulture)
+        {
+            TerminalSettings = new HostTerminalSettings { Culture = culture, UICulture = uiCulture };
+            cultureChanged.OnNext(Tuple.Create(culture, uiCulture));
+        }
+
+        public IObservable<Tuple<CultureInfo, CultureInfo>> CurrentCultureChanged => cultureChanged;
+
+        public string GetDataStorageDirectoryPath() => DataFolder;
+
+        /// <summary>The licence of the calling plug-in's module is checked with the licence server, which refuses.</summary>
+        public IDisposable RegisterCashRegisterFactory(ICashRegisterFactory factory) => CheckLicence(factory.GetType());
+
+        protected IDisposable CheckLicence(Type pluginPart)
+        {
+            var moduleId = pluginPart.Assembly.GetTypes()
+                .Select(t => (PluginLicenseModuleIdAttribute)Attribute.GetCustomAttribute(t, typeof(PluginLicenseModuleIdAttribute)))
+                .FirstOrDefault(a => a != null)?.ModuleId;
+            throw new LicenseRestrictionException($"Licence server: no licence for module {moduleId}.");
+        }
+
+        public HostTerminalSettings GetHostTerminalSettings() => TerminalSettings;
+        public ITerminal GetHostTerminal() => Terminal;
+        public IRestaurant GetHostRestaurant() => Restaurant;
+        public IEnumerable<IPaymentType> GetPaymentTypes() => PaymentTypes;
+        public IOrder GetOrderById(Guid orderId) => Orders[orderId];
+        public IProduct TryGetProductById(Guid productId) => Products.FirstOrDefault(p => p.Id == productId);
+        public ICashRegisterInfo GetCashRegisterInfoById(Guid deviceId) => new CashRegisterInfo { Id = deviceId };
+        public Document GetReportMarkupById(string documentId, ICashRegisterInfo cashRegister) => new Document { Markup = new XElement(ReportDocuments[documentId]) };
+        public IPrinterRef TryGetReceiptChequePrinter(bool useFiscalRegister) => ReceiptPrinter;
+        public IPrinterRef TryGetBillPrinter(ITerminal terminal) => BillPrinter;
+        public IPrinterRef GetReportPrinter() => ReportPrinter;
+
+        public bool Print(IPrinterRef printer, Document document)
+        {
+            Console.WriteLine($"--- printed to {printer.Name} ---{Environment.NewLine}{document.Markup}");
+            Printed.Add(Tuple.Create(printer, document));
+            return true;
+        }
+    }
+
+    /// <summary>Writes log lines to the console and keeps them.</summary>
+    public class ConsoleLog : ILog
+    {
+        public List<string> Lines { get; } = new List<string>();
+
+        private void Write(string level, string message)
+        {
+            var line = $"{level} {message}";
+            Lines.Add(line);
+            Console.WriteLine(line);
+        }
+
+        public void Info(string message) => Write("INFO ", message);
+        public void InfoFormat(string format, params object[] args) => Info(string.Format(format, args));
+        public void Warn(string message) => Write("WARN ", message);
+        public void WarnFormat(string format, params object[] args) => Warn(string.Format(format, args));
+        public void Error(string message) => Write("ERROR", message);
+        public void Error(string message, Exception exception) => Error(message + " " + exception.Message);
+        public void ErrorFormat(string format, params object[] args) => Error(string.Format(format, args));
+    }
+}
