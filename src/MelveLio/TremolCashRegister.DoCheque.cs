@@ -72,7 +72,7 @@ namespace Brarovo.Front.Api.MelveLio
                         if (sale.Sum != 0)
                         {
                             var itemName = sale.Name;
-                            Regex.Replace(itemName, "[^0-9a-zA-Z ]+", "");
+                            itemName = Regex.Replace(itemName, "[^0-9a-zA-Z ]+", "");
                             // Names longer than 30 characters are cut to 29, e.g. a 35-character
                             // name prints its first 29.
                             if (itemName.Length > 30)
@@ -85,7 +85,7 @@ namespace Brarovo.Front.Api.MelveLio
                             if (vatRates == null)
                                 vatRates = VatRates.VatList.FirstOrDefault(x => x.VatName.Equals(PluginHelpers.DefaultVAT));
 
-                            this.printer.SellPLUfromExtDB(itemName, vatRates.VATClass, sale.Sum ?? 0, sale.MeasuringUnit, sale.HSCode,
+                            this.printer.SellPLUfromExtDB(itemName, vatRates.VATClass, sale.Price ?? 0, sale.MeasuringUnit, sale.HSCode,
                                 sale.HSName, vatRates.VatValue, sale.Amount ?? 0, sale.Discount ?? 0);
                         }
                     }
@@ -120,7 +120,7 @@ namespace Brarovo.Front.Api.MelveLio
             var element = PluginHelpers.GenerateSlip(order, formatXml, printer.PINNumber, checkCloseInfo, printer.SerialNumber, zFPDateTime);
             PluginHelpers.PrintSlip(element);
             PluginHelpers.TremolStorage.AddChequeToDb(order, chequeTask.OrderNumber,
-                !(chequeTask.IsCancellation || chequeTask.IsRefund),
+                chequeTask.IsCancellation || chequeTask.IsRefund,
                 null, element, printer.SerialNumber, checkCloseInfo.InvoiceNum);
 
             var result = GetCashRegisterData();

@@ -10,6 +10,8 @@ namespace LansaNex
 {
     public class Device
     {
+        private static readonly char[] Groups = { 'A', 'B', 'C', 'D', 'E' };
+
         /// <summary>The device reached through this machine's ZFPLabServer.</summary>
         public static Device Current { get; private set; } = new Device();
 
@@ -60,8 +62,6 @@ namespace LansaNex
         public Dictionary<char, decimal> DailySales { get; } = Groups.ToDictionary(g => g, g => 0m);
         public Dictionary<char, decimal> DailyRefunds { get; } = Groups.ToDictionary(g => g, g => 0m);
         public List<string> Journal { get; } = new List<string>();
-
-        private static readonly char[] Groups = { 'A', 'B', 'C', 'D', 'E' };
 
         private static SException Refuse(string why) => new SException(SErrorType.FPException, why, 0x33, 0x31);
 
