@@ -18,7 +18,27 @@ static class Program
         PluginContext.Front = front;
 
         var assembly = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, args[0]));
-        var pluginType = assembly.GetTypes().Single(t => typeof(IFrontPlugin).IsAssignableFrom(t));
+        Type[] types;
+        try
+        {
+            types = assembly.GetTypes();
+        }
+        catch (ReflectionTypeLoadException ex)
+        {
+            // Types built on what this runtime lacks (WPF under Mono) don't load; the rest do.
+            types = ex.Types.Where(t => t != null).ToArray();
+        }
+        var pluginType = types.Single(t =>
+        {
+            try
+            {
+                return typeof(IFrontPlugin).IsAssignableFrom(t);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        });
         Console.WriteLine($"Front :: terminal culture {front.TerminalSettings.Culture.Name}; loading {pluginType.FullName}");
         try
         {
@@ -29,7 +49,7 @@ static class Program
         }
         catch (TargetInvocationException ex)
         {
-            Console.WriteLine($"Front :: plug-in constructor threw {ex.InnerException.GetType().Name}: {ex.InnerException.Message}");
+            Console.WriteLine($"Front :: plug-in constructor threw {ex.InnerException.GetType().Name}: {ex.InnerException.Message}; culture now {CultureInfo.CurrentCulture.Name}");
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Brarovo.Front.Api.TremolCashRegister
             {
                 //Регистрация кнопки Печать копии чека
                 _subscriptions.Add(PluginContext.Operations.AddButtonToClosedOrderScreen(
-                    Resourse.PrintReceiptCopy,
+                    Resource.PrintReceiptCopy,
                     x => BtnClosedOrderScreenHelpers.BtnPrintReceipt(TremolCashRegister.TremolCashRegister.fP, x.Item1, x.Item2, x.Item3),
                     BtnClosedOrderScreenHelpers.IconGeometry
                 ));
@@ -61,7 +61,7 @@ namespace Brarovo.Front.Api.TremolCashRegister
                 // On registration failure the plugin logs, shows a warning and asks the front to
                 // shut it down.
                 PluginContext.Log.WarnFormat("TremolCashRegisterDriverPlugin :: '{0}' wasn't registered. Reason: {1}", cashRegisterFactory.FactoryCode, psrex.Message);
-                PluginContext.Operations.AddWarningMessage(Resourse.DeviceNotStartedString ?? "", "TremolCashRegisterDriverPlugin");
+                PluginContext.Operations.AddWarningMessage(Resource.DeviceNotStartedString ?? "", "TremolCashRegisterDriverPlugin");
                 PluginContext.Shutdown(null);
             }
         }

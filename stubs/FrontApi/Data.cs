@@ -41,12 +41,30 @@ namespace Brarovo.Front.Api.Data.Security
 
 namespace Brarovo.Front.Api.UI
 {
-    public interface IViewManager { }
+    public enum InputDialogTypes { IntegerNumber, Text }
+    public class InputDialogResult { }
+    public class NumberInputDialogResult : InputDialogResult { public int Number { get; set; } }
+
+    public interface IViewManager
+    {
+        /// <summary>Asks the user for a value; null when the user cancels.</summary>
+        InputDialogResult ShowInputDialog(string title, InputDialogTypes type);
+        bool ShowOkCancelPopup(string title, string message);
+    }
+
+    /// <summary>The stand-in's dialogs: they give the answers set up beforehand, in order.</summary>
+    public class ViewManager : IViewManager
+    {
+        public System.Collections.Generic.Queue<object> Answers { get; } = new System.Collections.Generic.Queue<object>();
+        public System.Collections.Generic.List<string> Shown { get; } = new System.Collections.Generic.List<string>();
+        public InputDialogResult ShowInputDialog(string title, InputDialogTypes type) { Shown.Add(title); return (InputDialogResult)Answers.Dequeue(); }
+        public bool ShowOkCancelPopup(string title, string message) { Shown.Add(message); return (bool)Answers.Dequeue(); }
+    }
 }
 
 namespace Brarovo.Front.Api.Data.Device
 {
-    public enum State { Inactive, Connecting, Online, Disconnecting }
+    public enum State { Inactive, Connecting, Online, Disconnecting, Stopped, Starting, Started, Error, CriticalError }
     public enum CashRegisterStatusField { SessionStatus }
     public interface ICashRegisterInfo { Guid Id { get; } }
     public class CashRegisterInfo : ICashRegisterInfo { public Guid Id { get; set; } }

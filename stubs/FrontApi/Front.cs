@@ -68,7 +68,16 @@ namespace Brarovo.Front.Api
 
         protected IDisposable CheckLicence(Type pluginPart)
         {
-            var moduleId = pluginPart.Assembly.GetTypes()
+            Type[] types;
+            try
+            {
+                types = pluginPart.Assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            var moduleId = types
                 .Select(t => (PluginLicenseModuleIdAttribute)Attribute.GetCustomAttribute(t, typeof(PluginLicenseModuleIdAttribute)))
                 .FirstOrDefault(a => a != null)?.ModuleId;
             throw new LicenseRestrictionException($"Licence server: no licence for module {moduleId}.");
@@ -85,6 +94,32 @@ namespace Brarovo.Front.Api
         public IPrinterRef TryGetReceiptChequePrinter(bool useFiscalRegister) => ReceiptPrinter;
         public IPrinterRef TryGetBillPrinter(ITerminal terminal) => BillPrinter;
         public IPrinterRef GetReportPrinter() => ReportPrinter;
+
+#if GEN2
+        /// <summary>Buttons on the closed order screen: caption, what a press runs, icon path data.</summary>
+        public List<Tuple<string, Action<(IOrder order, IOperationService operationService, UI.IViewManager viewManager)>, string>> Buttons { get; } =
+            new List<Tuple<string, Action<(IOrder order, IOperationService operationService, UI.IViewManager viewManager)>, string>>();
+        public List<IChequeTaskProcessor> ChequeTaskProcessors { get; } = new List<IChequeTaskProcessor>();
+        public List<string> Messages { get; } = new List<string>();
+
+        public IDisposable AddButtonToClosedOrderScreen(string caption, Action<(IOrder order, IOperationService operationService, UI.IViewManager viewManager)> callback, string iconGeometry)
+        {
+            var button = Tuple.Create(caption, callback, iconGeometry);
+            Buttons.Add(button);
+            Log.Info($"Front :: button '{caption}' added to the closed order screen.");
+            return System.Reactive.Disposables.Disposable.Create(() => Buttons.Remove(button));
+        }
+
+        public IDisposable RegisterChequeTaskProcessor(IChequeTaskProcessor processor)
+        {
+            ChequeTaskProcessors.Add(processor);
+            Log.Info("Front :: cheque task processor registered: " + processor.GetType().Name);
+            return System.Reactive.Disposables.Disposable.Create(() => ChequeTaskProcessors.Remove(processor));
+        }
+
+        public void AddWarningMessage(string message, string caption, TimeSpan? showTime = null) => Messages.Add($"WARNING {caption}: {message}");
+        public void AddNotificationMessage(string message, string caption, TimeSpan? showTime = null) => Messages.Add($"NOTE {caption}: {message}");
+#endif
 
         public bool Print(IPrinterRef printer, Document document)
         {

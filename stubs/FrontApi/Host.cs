@@ -64,6 +64,12 @@ namespace Brarovo.Front.Api
         IPrinterRef TryGetBillPrinter(ITerminal terminal);
         IPrinterRef GetReportPrinter();
         bool Print(IPrinterRef printer, Document document);
+#if GEN2
+        IDisposable AddButtonToClosedOrderScreen(string caption, Action<(IOrder order, IOperationService operationService, UI.IViewManager viewManager)> callback, string iconGeometry);
+        IDisposable RegisterChequeTaskProcessor(IChequeTaskProcessor processor);
+        void AddWarningMessage(string message, string caption, TimeSpan? showTime = null);
+        void AddNotificationMessage(string message, string caption, TimeSpan? showTime = null);
+#endif
     }
 
     public class HostTerminalSettings
@@ -83,6 +89,20 @@ namespace Brarovo.Front.Api.Attributes
     }
 }
 
+namespace Brarovo.Front.Api.Attributes.JetBrains
+{
+    [Flags] public enum ImplicitUseTargetFlags { Default = 1, Itself = 1, Members = 2, WithMembers = 3 }
+    [Flags] public enum ImplicitUseKindFlags { Default = 7, Access = 1, Assign = 2, InstantiatedWithFixedConstructorSignature = 4, InstantiatedNoFixedConstructorSignature = 8 }
+
+    /// <summary>Marks code used by reflection only.</summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class UsedImplicitlyAttribute : Attribute
+    {
+        public UsedImplicitlyAttribute(ImplicitUseTargetFlags targetFlags) { }
+        public UsedImplicitlyAttribute(ImplicitUseKindFlags useKindFlags) { }
+    }
+}
+
 namespace Brarovo.Front.Api.Exceptions
 {
     public class LicenseRestrictionException : Exception
@@ -98,6 +118,17 @@ namespace Brarovo.Front.Api.Exceptions
     public class CannotCreateEntityException : Exception
     {
         public CannotCreateEntityException(string message) : base(message) { }
+    }
+
+    public class PaymentActionFailedException : Exception
+    {
+        public PaymentActionFailedException(string message, bool isRetryAllowed = true) : base(message) { IsRetryAllowed = isRetryAllowed; }
+        public bool IsRetryAllowed { get; }
+    }
+
+    public class DeviceNotStartedException : DeviceException
+    {
+        public DeviceNotStartedException(string message) : base(message) { }
     }
 
     public class DeviceException : Exception

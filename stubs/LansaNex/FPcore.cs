@@ -29,6 +29,9 @@ namespace LansaNex
         public string ServerAddress { get; set; }
         public bool useDebugOutput { get; set; }
         public string VersionCore => "1.0 (stand-in)";
+        /// <summary>The error type and message of the last command the server or device refused.</summary>
+        public SErrorType lastError_Code { get; private set; }
+        public string lastError_Message { get; private set; }
 
         /// <summary>Sends the command with its arguments given as name, value, name, value, ...</summary>
         public Dictionary<string, object> Do(string command, params object[] nameValuePairs)
@@ -42,16 +45,29 @@ namespace LansaNex
             {
                 Console.WriteLine("FPcore.Do " + command);
             }
-            return Device.Server(ServerAddress).Execute(command, args);
+            try
+            {
+                return Device.Server(ServerAddress).Execute(command, args);
+            }
+            catch (SException e)
+            {
+                lastError_Code = e.ErrType;
+                lastError_Message = e.Message;
+                throw;
+            }
         }
 
         /// <summary>
         /// Fills T's properties from the answer's values of the same names; a T that is a single
-        /// value (string, number, date) takes the answer's only value.
+        /// value (string, number, date) takes the answer's only value; no answer gives none.
         /// </summary>
         public T CreateRes<T>(Dictionary<string, object> answer)
         {
             var type = typeof(T);
+            if (answer == null)
+            {
+                return default(T);
+            }
             if (type == typeof(string) || type.IsPrimitive || type == typeof(decimal) || type == typeof(DateTime))
             {
                 foreach (var value in answer.Values)

@@ -21,7 +21,7 @@ namespace MelveLio.Tests
     internal sealed class Register
     {
         public Front Front { get; }
-        public TremolCashRegisterFactory Factory { get; } = new TremolCashRegisterFactory();
+        public TremolCashRegisterFactory Factory { get; }
         public CashRegisterSettings Settings { get; }
         public Guid DeviceId { get; } = Guid.NewGuid();
         public ICashRegister CashRegister { get; private set; }
@@ -31,6 +31,7 @@ namespace MelveLio.Tests
         {
             Device.Reset();
             CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+            Factory = new TremolCashRegisterFactory();
             Front = new Front(Path.Combine(Path.GetTempPath(), "melvelio-tests", Guid.NewGuid().ToString()));
             Front.PaymentTypes.Add(new PaymentType { Name = "Cash", Kind = PaymentTypeKind.Cash });
             Front.PaymentTypes.Add(new PaymentType { Name = "Card", Kind = PaymentTypeKind.Card });

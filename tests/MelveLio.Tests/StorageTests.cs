@@ -14,9 +14,9 @@ namespace MelveLio.Tests
             var register = new Register();
             var settings = (CashRegisterSettings)register.Factory.DefaultDeviceSettings;
             Assert.Equal(10, settings.Settings.Count);
-            Assert.Equal(42, settings.Font0Width.Value);
+            Assert.Equal(42m, settings.Font0Width.Value);
             Assert.Equal(new[] { "A", "B", "C", "D", "E" }, settings.FiscalRegisterTaxItems.Select(t => t.TaxId));
-            Assert.Equal("A (16.00%)", settings.FiscalRegisterTaxItems[0].Name);
+            Assert.Equal("A (16.00%)", settings.FiscalRegisterTaxItems[0].TaxName);
 
             register.Factory.Create(register.DeviceId, settings);
 

@@ -1,9 +1,9 @@
 using System;
-using Brarovo.Front.Api.NormevioCashRegister.NormevioCashRegister;
+using Brarovo.Front.Api.TremolCashRegister.TremolCashRegister;
 using Brarovo.Front.Api.MelveLio.Models;
-using Brarovo.Front.Api.MelveLio.NormevioCashRegisterTypes;
+using Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes;
 
-namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
+namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
 {
     /// <summary>
     /// Thin wrappers that send one named command with named arguments through FPcore.Do, and
@@ -76,16 +76,16 @@ namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
         /// The printAvailability argument is not forwarded; the command always goes with cash as
         /// the pay type and print availability set to No.
         /// </summary>
-        internal static void ReceivedOnAccount_PaidOut(FPcore fPcore, int operNum, string operPass, string amount, NormevioCashRegisterTypes.PrintAvailability printAvailability, string text)
+        internal static void ReceivedOnAccount_PaidOut(FPcore fPcore, int operNum, string operPass, string amount, TremolCashRegisterTypes.PrintAvailability printAvailability, string text)
         {
             fPcore.Do("ReceivedOnAccount_PaidOut",
                 new object[]
                 {
                     "OperNum", operNum,
                     "OperPass", operPass,
-                    "OptionPayType", NormevioCashRegisterTypes.OptionPayType.Cash,
+                    "OptionPayType", TremolCashRegisterTypes.OptionPayType.Cash,
                     "Amount", amount,
-                    "OptionPrintAvailability", NormevioCashRegisterTypes.PrintAvailability.No,
+                    "OptionPrintAvailability", TremolCashRegisterTypes.PrintAvailability.No,
                     "Text", text,
                 });
         }

@@ -1,6 +1,6 @@
-using Brarovo.Front.Api.MelveLio.NormevioCashRegisterTypes;
+using Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes;
 
-namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
+namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
 {
     /// <summary>
     /// Non-fiscal receipts are opened, filled with PrintText lines and closed, in that order.

@@ -1,6 +1,6 @@
 using Brarovo.Front.Api.MelveLio.Models;
 
-namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
+namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
 {
     /// <summary>
     /// Programs operators on the device and reads them back.

@@ -1,7 +1,7 @@
 using System;
-using Brarovo.Front.Api.MelveLio.NormevioCashRegisterTypes;
+using Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes;
 
-namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
+namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
 {
     internal sealed class ExecuteReceipt
     {
@@ -76,7 +76,7 @@ namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
         /// <summary>
         /// Price and quantity may be null and are passed to the device unchanged.
         /// </summary>
-        internal static void SellPLUSpecifiedVAT(FPcore fPcore, string namePLU, NormevioCashRegisterTypes.OptionVATClass optionVATClass, decimal? price, decimal? quantity, decimal discAddP, decimal discAddV)
+        internal static void SellPLUSpecifiedVAT(FPcore fPcore, string namePLU, TremolCashRegisterTypes.OptionVATClass optionVATClass, decimal? price, decimal? quantity, decimal discAddP, decimal discAddV)
         {
             fPcore.Do("SellPLUwithSpecifiedVAT",
                 new object[]
@@ -94,8 +94,8 @@ namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
         /// Only the operator, related receipt, FM number and URN come from the arguments; format,
         /// VAT printing, print type and reason are fixed values.
         /// </summary>
-        internal static void OpenStornoReceipt(FPcore fPcore, decimal OperNum, string OperPass, NormevioCashRegisterTypes.OptionReceiptFormat optionReceipt,
-            NormevioCashRegisterTypes.OptionPrintVAT optionPrint, NormevioCashRegisterTypes.OptionStornoRcpPrintType optionStorno, NormevioCashRegisterTypes.OptionStornoReason optionStornoReason,
+        internal static void OpenStornoReceipt(FPcore fPcore, decimal OperNum, string OperPass, TremolCashRegisterTypes.OptionReceiptFormat optionReceipt,
+            TremolCashRegisterTypes.OptionPrintVAT optionPrint, TremolCashRegisterTypes.OptionStornoRcpPrintType optionStorno, TremolCashRegisterTypes.OptionStornoReason optionStornoReason,
             decimal RelatedToRcpNum, DateTime RelatedToRcpDateTime, string FMNum, string RelatedToURN)
         {
             // Keeps only the date of the related receipt, so 2024-03-05 14:30 is sent as

@@ -1,6 +1,6 @@
-using Brarovo.Front.Api.MelveLio.NormevioCashRegisterTypes;
+using Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes;
 
-namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
+namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
 {
     /// <summary>
     /// Opens a fiscal receipt for the given operator with the chosen format and print type.

@@ -1,6 +1,6 @@
 using Brarovo.Front.Api.MelveLio.Models;
 
-namespace Brarovo.Front.Api.MelveLio.NormevioExecuteCommands
+namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
 {
     /// <summary>
     /// Programs and reads the device VAT rates.

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Brarovo.Front.Api.Data.Device.Settings;
-using Brarovo.Front.Api.NormevioCashRegister.NormevioCashRegister;
+using Brarovo.Front.Api.TremolCashRegister.TremolCashRegister;
 
-namespace Brarovo.Front.Api.NormevioCashRegister.Helpers
+namespace Brarovo.Front.Api.TremolCashRegister.Helpers
 {
     /// <summary>
     /// Builds the baud-rate choices shown in the device settings from the BaudRate enum.

@@ -3,7 +3,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 
-namespace Brarovo.Front.Api.NormevioCashRegister.Helpers
+namespace Brarovo.Front.Api.TremolCashRegister.Helpers
 {
     internal static class PluginHelpers
     {

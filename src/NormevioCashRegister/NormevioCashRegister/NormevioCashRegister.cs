@@ -1,22 +1,19 @@
-using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Data.Device.Results;
 using Brarovo.Front.Api.Data.Device.Tasks;
-using Brarovo.Front.Api.NormevioCashRegister.Helpers;
-using Brarovo.Front.Api.NormevioCashRegister.Logger;
+using Brarovo.Front.Api.TremolCashRegister.Helpers;
 using Brarovo.Front.Api.MelveLio;
-using Brarovo.Front.Api.MelveLio.Exceptions;
 using Brarovo.Front.Api.MelveLio.Helpers;
 using Brarovo.Front.Api.MelveLio.Models;
 using Brarovo.Front.Api.MelveLio.Resourses;
-using Brarovo.Front.Api.MelveLio.NormevioCashRegisterTypes;
-using Brarovo.Front.Api.MelveLio.NormevioExecuteCommands;
+using Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes;
+using Brarovo.Front.Api.MelveLio.TremolExecuteCommands;
 using System;
 using System.Runtime.ConstrainedExecution;
 
 
-namespace Brarovo.Front.Api.NormevioCashRegister.NormevioCashRegister
+namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
 {
-    internal sealed partial class NormevioCashRegister : Devices.ICashRegister
+    internal sealed partial class TremolCashRegister : Devices.ICashRegister
     {
         #region Payment
 
@@ -136,7 +133,7 @@ namespace Brarovo.Front.Api.NormevioCashRegister.NormevioCashRegister
 
             // The serial stays null if the read inside FiscalCommand does not set it, and reading
             // SerialNumber below would then throw.
-            DeviceInfo serial = null;
+            MelveLio.Models.DeviceInfo serial = null;
             FiscalCommand(() =>
             {
                 ExecuteCommands.ReadSerialAndFiscalNums(fP, out serial);

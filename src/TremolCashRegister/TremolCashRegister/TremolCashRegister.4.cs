@@ -86,11 +86,11 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
             return result;
         }
 
-        public DeviceInfo GetDeviceInfo()
+        public Data.Device.Results.DeviceInfo GetDeviceInfo()
         {
             PluginContext.Log.Info(string.Format("{0}: {1} ({2})", MethodBase.GetCurrentMethod().Name, DeviceName, DeviceId));
 
-            return new DeviceInfo
+            return new Data.Device.Results.DeviceInfo
             {
                 State = _state,
                 Comment = _state.ToString(),

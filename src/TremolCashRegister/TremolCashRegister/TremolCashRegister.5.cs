@@ -8,10 +8,8 @@ using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.Exceptions;
 using Brarovo.Front.Api.TremolCashRegister.Helpers;
-using Brarovo.Front.Api.TremolCashRegister.HWSystem;
 using Brarovo.Front.Api.MelveLio.Models;
 using Brarovo.Front.Api.MelveLio.Resourses;
-using Brarovo.Front.Api.MelveLio.TremolCommands;
 using Brarovo.Front.Api.MelveLio.TremolExecuteCommands;
 using static Brarovo.Front.Api.TremolCashRegister.Helpers.PluginHelpers;
 
@@ -25,7 +23,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
 		/// </summary>
 		public void Start()
 		{
-			Debug(PluginContext.Log, $"{MethodBase.GetCurrentMethod().Name} :: started.");
+			PluginHelpers.Debug(PluginContext.Log, $"{MethodBase.GetCurrentMethod().Name} :: started.");
 			_state = State.Starting;
 			try
 			{

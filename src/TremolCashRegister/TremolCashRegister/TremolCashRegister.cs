@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Data.Device;
 using Brarovo.Front.Api.Data.Device.Results;
 using Brarovo.Front.Api.Data.Device.Settings;
@@ -14,17 +13,16 @@ using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.Exceptions;
 using Brarovo.Front.Api.TremolCashRegister.Helpers;
 using Brarovo.Front.Api.MelveLio;
-using Brarovo.Front.Api.MelveLio.Functs;
 using Brarovo.Front.Api.MelveLio.Helpers;
 using Brarovo.Front.Api.MelveLio.Storage;
-using Brarovo.Front.Api.MelveLio.TremolCashRegister;
 using Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes;
 using Brarovo.Front.Api.MelveLio.TremolExecuteCommands;
 using Brarovo.Front.Api.UI;
 using Brarovo.Front.Api.BelsaViaDriverPlugin.Helpers;
 using Brarovo.Front.Api.MelveLio.Windows.Models;
-using Brarovo.Front.Api.MelveLio.Errors;
 using Brarovo.Front.Api.MelveLio.Resourses;
+using Brarovo.Front.Api.Data.Print;
+using TremolCashRegisterTypes = Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes;
 
 
 namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister

@@ -1,7 +1,7 @@
-using Brarovo.Front.Api.NormevioCashRegister.NormevioCashRegister;
+using Brarovo.Front.Api.TremolCashRegister.TremolCashRegister;
 using Brarovo.Front.Api.MelveLio.Interface;
-using Brarovo.Front.Api.MelveLio.NormevioCashRegisterTypes;
-using Brarovo.Front.Api.MelveLio.NormevioExecuteCommands;
+using Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes;
+using Brarovo.Front.Api.MelveLio.TremolExecuteCommands;
 
 namespace Brarovo.Front.Api.MelveLio.Strategy.StrategyProcessPayments
 {
@@ -11,10 +11,10 @@ namespace Brarovo.Front.Api.MelveLio.Strategy.StrategyProcessPayments
     /// </summary>
     class PaymentCardStrategy : IPaymentProcessingStrategy
     {
-        private NormevioCashRegisterTypes.OptionPaymentType _optionPaymentType;
+        private TremolCashRegisterTypes.OptionPaymentType _optionPaymentType;
         private readonly decimal _amount;
         private readonly OptionChange _optionChange = OptionChange.Without_Change;
-        private NormevioCashRegisterTypes.OptionChangeType? _optionChangeType;
+        private TremolCashRegisterTypes.OptionChangeType? _optionChangeType;
 
         public PaymentCardStrategy(decimal sum)
         {
@@ -25,11 +25,11 @@ namespace Brarovo.Front.Api.MelveLio.Strategy.StrategyProcessPayments
         {
             // A refund is paid as Payment_0 with no change; a sale is paid as Payment_1 with
             // Change_On_V.
-            _optionPaymentType = isRefund ? NormevioCashRegisterTypes.OptionPaymentType.Payment_0 : NormevioCashRegisterTypes.OptionPaymentType.Payment_1;
+            _optionPaymentType = isRefund ? TremolCashRegisterTypes.OptionPaymentType.Payment_0 : TremolCashRegisterTypes.OptionPaymentType.Payment_1;
             _optionChangeType = isRefund ? OptionChangeType.NoChange : OptionChangeType.Change_On_V;
 
             // The Payment command is run inside FiscalCommand rather than called directly.
-            NormevioCashRegister.NormevioCashRegister.NormevioCashRegister.FiscalCommand(delegate
+            TremolCashRegister.TremolCashRegister.TremolCashRegister.FiscalCommand(delegate
             {
                 ExecuteReceipt.Payment(fPcore, _optionPaymentType, _optionChange, _amount, _optionChangeType);
             });

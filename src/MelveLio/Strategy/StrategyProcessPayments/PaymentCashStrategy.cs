@@ -1,7 +1,7 @@
-using Brarovo.Front.Api.NormevioCashRegister.NormevioCashRegister;
+using Brarovo.Front.Api.TremolCashRegister.TremolCashRegister;
 using Brarovo.Front.Api.MelveLio.Interface;
-using Brarovo.Front.Api.MelveLio.NormevioCashRegisterTypes;
-using Brarovo.Front.Api.MelveLio.NormevioExecuteCommands;
+using Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes;
+using Brarovo.Front.Api.MelveLio.TremolExecuteCommands;
 
 namespace Brarovo.Front.Api.MelveLio.Strategy.StrategyProcessPayments
 {
@@ -10,10 +10,10 @@ namespace Brarovo.Front.Api.MelveLio.Strategy.StrategyProcessPayments
     /// </summary>
     class PaymentCashStrategy : IPaymentProcessingStrategy
     {
-        private NormevioCashRegisterTypes.OptionPaymentType _optionPaymentType;
+        private TremolCashRegisterTypes.OptionPaymentType _optionPaymentType;
         private readonly decimal _amount;
         private readonly OptionChange _optionChange = OptionChange.Without_Change;
-        private NormevioCashRegisterTypes.OptionChangeType? _optionChangeType;
+        private TremolCashRegisterTypes.OptionChangeType? _optionChangeType;
 
         public PaymentCashStrategy(decimal sum)
         {
@@ -26,11 +26,11 @@ namespace Brarovo.Front.Api.MelveLio.Strategy.StrategyProcessPayments
         /// </summary>
         public void Process(FPcore fPcore, bool isRefund)
         {
-            _optionPaymentType = NormevioCashRegisterTypes.OptionPaymentType.Payment_0;
+            _optionPaymentType = TremolCashRegisterTypes.OptionPaymentType.Payment_0;
             _optionChangeType = OptionChangeType.Change_In_Cash;
 
             // The Payment command is run inside FiscalCommand rather than called directly.
-            NormevioCashRegister.NormevioCashRegister.NormevioCashRegister.FiscalCommand(delegate
+            TremolCashRegister.TremolCashRegister.TremolCashRegister.FiscalCommand(delegate
             {
                 ExecuteReceipt.Payment(fPcore, _optionPaymentType, _optionChange, _amount, _optionChangeType);
             });
