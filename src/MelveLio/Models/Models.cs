@@ -35,7 +35,6 @@ namespace Brarovo.Front.Api.MelveLio.Models
 
     public class ReadDailySaleAndStornoAmountsByVAT
     {
-        public decimal SaleAllVATGr { get; set; }
         public decimal StornoAllVATGr { get; set; }
     }
 
