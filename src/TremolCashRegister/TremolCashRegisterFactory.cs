@@ -81,8 +81,7 @@ namespace Brarovo.Front.Api.TremolCashRegister
             const int max = 100;
 
             // Settings are collected from every public static field of TremolCashRegisterSettings.
-            // Each such field must be a DeviceSetting, or the cast throws. The static
-            // _deviceSettings is internal, so BindingFlags.Public leaves it out.
+            // Each such field must be a DeviceSetting, or the cast throws.
             var deviceSettings = new CashRegisterSettings
             {
                 FactoryCode = FactoryCode,

@@ -25,10 +25,10 @@ namespace Brarovo.Front.Api.TremolCashRegister
         public List<FiscalRegisterTaxItem> FiscalRegisterTaxItems => _deviceSettings.FiscalRegisterTaxItems;
 
         /// <summary>
-        /// Shared by all instances. Being internal rather than public, it is skipped by the
-        /// factory's reflection over public static fields.
+        /// The settings this instance reads. Not being static, it is skipped by the factory's
+        /// reflection over public static fields.
         /// </summary>
-        internal static CashRegisterSettings _deviceSettings;
+        internal CashRegisterSettings _deviceSettings;
 
         /// <summary>
         /// Each Name must equal the nameof of the matching property below, because GetSetting looks

@@ -242,7 +242,7 @@ namespace Brarovo.Front.Api.Data.Device.Tasks
     public class GetCashRegisterStatusTask { }
     public class PayInTask { public decimal Sum { get; set; } }
     public class PayOutTask { public decimal Sum { get; set; } }
-    public class PrintTextTask { public System.Xml.Linq.XElement Document { get; set; } }
+    public class PrintTextTask { public string Document { get; set; } }
 
     public class BillTask { }
     public class CorrectionTask { }

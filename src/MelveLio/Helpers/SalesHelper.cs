@@ -30,14 +30,16 @@ namespace Brarovo.Front.Api.MelveLio.Helpers
         internal static bool IsPayOnlyCash(ChequeTask chequeTask) => chequeTask.CardPayments.Count == 0 && chequeTask.CashPayments.Count > 0;
 
         /// <summary>
-        /// The tax group whose tax item (in the settings) has the product's tax percent; the first
-        /// such group, or defaultGroup when none has it.
+        /// The first tax group (А, Б, В, Г, Д as the device's rates A, E, J, K, M are programmed)
+        /// whose rate on the device is the product's tax percent, or defaultGroup when none is.
         /// </summary>
         internal static OptionVATClass GetTaxGroup(ChequeTask chequeTask, string defaultGroup, ChequeSale sale)
         {
             var taxPercent = sale.ProductId.HasValue ? PluginContext.Operations.TryGetProductById(sale.ProductId.Value)?.TaxPercent : null;
-            var taxItem = TremolCashRegister.TremolCashRegisterSettings._deviceSettings.FiscalRegisterTaxItems.FirstOrDefault(t => t.TaxPercent == taxPercent);
-            return (OptionVATClass)(taxItem?.TaxName ?? defaultGroup)[0];
+            ExecuteVAT.ReadVATrates(TremolCashRegister.TremolCashRegister.TremolCashRegister.fP, out VATratesRes rates);
+            var groupRates = rates == null ? new decimal[0] : new[] { rates.VATrateA, rates.VATrateE, rates.VATrateJ, rates.VATrateK, rates.VATrateM };
+            var index = Array.FindIndex(groupRates, rate => rate == taxPercent);
+            return (OptionVATClass)(index < 0 ? defaultGroup[0] : "АБВГД"[index]);
         }
 
         /// <summary>

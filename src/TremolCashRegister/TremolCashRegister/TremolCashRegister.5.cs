@@ -98,7 +98,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
 				.Where(x => x.IsDefault).FirstOrDefault().Name == "COM";
 			_comPort = _tremolCashRegisterSettings.ComPortSetting.Value.ToString();
 			_baudRate = _tremolCashRegisterSettings.TremolCashRegisterCOMBaudRate.Values?.
-				Where(x => x.IsDefault).FirstOrDefault().Label;
+				Where(x => x.IsDefault).FirstOrDefault()?.Label;
 			_ipAddress = _tremolCashRegisterSettings.TremolCashIPAddress.Value;
 			_ipPort = (int)_tremolCashRegisterSettings.TremolCashIPPort.Value.GetValueOrDefault();
 			try
