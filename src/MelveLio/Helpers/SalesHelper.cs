@@ -79,9 +79,11 @@ namespace Brarovo.Front.Api.MelveLio.Helpers
 
         internal static void SaveOrderEntity(ChequeTask chequeTask, Storage.Storage storage, string fiscalReceiptCount, string unp)
         {
+            // A receipt count that is not numeric is stored as 0.
+            decimal.TryParse(fiscalReceiptCount, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal orderNumber);
             storage.Save(chequeTask.OrderId, new Storage.OrderEntity
             {
-                OrderNumber = decimal.Parse(fiscalReceiptCount, CultureInfo.InvariantCulture),
+                OrderNumber = orderNumber,
                 OpenTime = DateTime.Now,
                 UNP = unp
             });

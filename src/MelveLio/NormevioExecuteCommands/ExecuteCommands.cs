@@ -73,8 +73,7 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
         }
 
         /// <summary>
-        /// The printAvailability argument is not forwarded; the command always goes with cash as
-        /// the pay type and print availability set to No.
+        /// The command always goes with cash as the pay type.
         /// </summary>
         internal static void ReceivedOnAccount_PaidOut(FPcore fPcore, int operNum, string operPass, string amount, TremolCashRegisterTypes.PrintAvailability printAvailability, string text)
         {
@@ -85,7 +84,7 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
                     "OperPass", operPass,
                     "OptionPayType", TremolCashRegisterTypes.OptionPayType.Cash,
                     "Amount", amount,
-                    "OptionPrintAvailability", TremolCashRegisterTypes.PrintAvailability.No,
+                    "OptionPrintAvailability", printAvailability,
                     "Text", text,
                 });
         }
