@@ -11,6 +11,7 @@ using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.MelveLio;
 using Brarovo.Front.Api.MelveLio.Sql;
 using LansaNex;
+using Tests;
 
 namespace MelveLio.Tests
 {
@@ -45,7 +46,7 @@ namespace MelveLio.Tests
             Set(Settings, "CashRegisterIpAddr", "127.0.0.1");
             Set(Settings, "CashRegisterPort", "8000");
             Set(Settings, "CashRegisterPassword", "0000");
-            Choose(Settings, "PrinterIiko", printer);
+            SavedSettings.Choose(Settings, "PrinterIiko", printer);
         }
 
         public Register Started()
@@ -61,25 +62,11 @@ namespace MelveLio.Tests
             Code = settings.Code,
             Font0Width = settings.Font0Width,
             FiscalRegisterTaxItems = settings.FiscalRegisterTaxItems,
-            Settings = settings.Settings.Select(s => s is DeviceStringSetting text
-                ? new DeviceStringSetting { Name = text.Name, Label = text.Label, Value = text.Value, MaxLength = text.MaxLength }
-                : (DeviceSetting)new DeviceCustomEnumSetting
-                {
-                    Name = s.Name, Label = s.Label, IsList = ((DeviceCustomEnumSetting)s).IsList,
-                    Values = ((DeviceCustomEnumSetting)s).Values.Select(v => new DeviceCustomEnumSettingValue(v.Name, v.Label) { IsDefault = v.IsDefault }).ToList()
-                }).ToList()
+            Settings = SavedSettings.Copy(settings.Settings)
         };
 
         public static void Set(CashRegisterSettings settings, string name, string value) =>
             ((DeviceStringSetting)settings.Settings.Single(s => s.Name == name)).Value = value;
-
-        public static void Choose(CashRegisterSettings settings, string name, string value)
-        {
-            foreach (var option in ((DeviceCustomEnumSetting)settings.Settings.Single(s => s.Name == name)).Values)
-            {
-                option.IsDefault = option.Name == value;
-            }
-        }
 
         public Shifts OpenedShift => PluginHelpers.TremolStorage.GetOpenedShift();
     }

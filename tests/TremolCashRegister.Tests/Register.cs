@@ -12,6 +12,7 @@ using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.TremolCashRegister;
 using LansaNex;
+using Tests;
 
 namespace TremolCashRegister.Tests
 {
@@ -42,10 +43,10 @@ namespace TremolCashRegister.Tests
             Settings = Copy((CashRegisterSettings)Factory.DefaultDeviceSettings);
             Settings.Autorun = true;
             Settings.FiscalRegisterTaxItems.Add(new FiscalRegisterTaxItem("Д", true, false, 0m, "Д"));
-            Choose(Settings, "DeviceConnectionChoiceSetting", connection);
+            SavedSettings.Choose(Settings, "DeviceConnectionChoiceSetting", connection);
             if (connection == "COM")
             {
-                Choose(Settings, "TremolCashRegisterCOMBaudRate", "115200");
+                SavedSettings.Choose(Settings, "TremolCashRegisterCOMBaudRate", "115200");
             }
             Number(Settings, "ComPortSetting").Value = 3;
             ((DeviceStringSetting)Settings.Settings.Single(s => s.Name == "TremolCashIPAddress")).Value = "127.0.0.1";
@@ -68,25 +69,10 @@ namespace TremolCashRegister.Tests
             Autorun = settings.Autorun,
             Font0Width = settings.Font0Width,
             FiscalRegisterTaxItems = settings.FiscalRegisterTaxItems.ToList(),
-            Settings = settings.Settings.Select(s =>
-                s is DeviceStringSetting text ? new DeviceStringSetting { Name = text.Name, Label = text.Label, Value = text.Value, MaxLength = text.MaxLength }
-                : s is DeviceNumberSetting number ? new DeviceNumberSetting { Name = number.Name, Label = number.Label, Value = number.Value, MinValue = number.MinValue, MaxValue = number.MaxValue }
-                : (DeviceSetting)new DeviceCustomEnumSetting
-                {
-                    Name = s.Name, Label = s.Label,
-                    Values = ((DeviceCustomEnumSetting)s).Values.Select(v => new DeviceCustomEnumSettingValue(v.Name, v.Label) { IsDefault = v.IsDefault }).ToList()
-                }).ToList()
+            Settings = SavedSettings.Copy(settings.Settings)
         };
 
         public static DeviceNumberSetting Number(CashRegisterSettings settings, string name) => (DeviceNumberSetting)settings.Settings.Single(s => s.Name == name);
-
-        public static void Choose(CashRegisterSettings settings, string name, string value)
-        {
-            foreach (var option in ((DeviceCustomEnumSetting)settings.Settings.Single(s => s.Name == name)).Values)
-            {
-                option.IsDefault = option.Name == value;
-            }
-        }
 
         /// <summary>A product the Front knows, with its tax percent.</summary>
         public ChequeSale Sale(string name, decimal price, decimal amount, decimal taxPercent, decimal discount = 0m)

@@ -4,6 +4,7 @@ using Brarovo.Front.Api.Data.Device.Settings;
 using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.Exceptions;
+using Tests;
 using Xunit;
 
 namespace TremolCashRegister.Tests
@@ -54,7 +55,7 @@ namespace TremolCashRegister.Tests
             Assert.Equal(1, register.Device.Journal.Count(l => l.StartsWith("VAT RATES")));
 
             var settings = Register.Copy(register.Settings);
-            Register.Choose(settings, "DeviceConnectionChoiceSetting", "TCP/IP");
+            SavedSettings.Choose(settings, "DeviceConnectionChoiceSetting", "TCP/IP");
             register.CashRegister.Setup(settings);
 
             Assert.Contains(register.Front.Log.Lines, l => l.Contains("Connecting by TCP/IP to 127.0.0.1:8000"));
