@@ -14,8 +14,7 @@ namespace Brarovo.Front.Api.TremolCashRegister
         #region private methods
 
         /// <summary>
-        /// Assigns the static field, so every instance and every static reader sees the settings
-        /// passed last.
+        /// Assigns the instance field, so this instance reads the settings it was created with.
         /// </summary>
         public TremolCashRegisterSettings(CashRegisterSettings settings)
         {

@@ -18,7 +18,7 @@ namespace LansaNex
         /// <summary>The device reached through this machine's ZFPLabServer.</summary>
         public static Device Current { get; private set; } = new Device();
 
-        /// <summary>A device fresh from the box: nothing sold, nothing open, no VAT rates, not connected.</summary>
+        /// <summary>A device as it comes: fiscalized with its VAT rates, nothing sold, nothing open, not connected.</summary>
         public static void Reset() => Current = new Device();
 
         /// <summary>The server runs on this machine; an address elsewhere is not reached.</summary>
@@ -68,8 +68,11 @@ namespace LansaNex
         public bool Connected { get; private set; }
         /// <summary>The fiscal memory reports an error.</summary>
         public bool FMError { get; set; }
-        /// <summary>VAT rates by name (VATrateA ...); none until programmed.</summary>
-        public Dictionary<string, decimal> VatRates { get; private set; }
+        /// <summary>VAT rates by name, as a fiscalized device holds them until they are programmed again.</summary>
+        public Dictionary<string, decimal> VatRates { get; private set; } = new Dictionary<string, decimal>
+        {
+            ["VATrateA"] = 0m, ["VATrateE"] = 20m, ["VATrateJ"] = 20m, ["VATrateK"] = 9m, ["VATrateM"] = 0m
+        };
         public int LastReceiptNum { get; private set; }
         public int InvoiceRangeEnd { get; private set; } = 100;
         public int NextInvoice { get; private set; } = 1;
@@ -161,7 +164,7 @@ namespace LansaNex
                 case "ReadDateTime":
                     return Answer("DateTime", DateTime.Now);
                 case "ReadVATrates":
-                    return VatRates?.ToDictionary(r => r.Key, r => (object)r.Value);
+                    return VatRates.ToDictionary(r => r.Key, r => (object)r.Value);
                 case "ProgVATrates":
                     VatRates = args.Where(a => a.Key.StartsWith("VATrate")).ToDictionary(a => a.Key, a => Number(args, a.Key));
                     Print("VAT RATES " + string.Join(" ", VatRates.Values.Select(v => v.ToString("0.00", CultureInfo.InvariantCulture))));

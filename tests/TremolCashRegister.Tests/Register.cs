@@ -42,7 +42,6 @@ namespace TremolCashRegister.Tests
             Factory = new TremolCashRegisterFactory();
             Settings = Copy((CashRegisterSettings)Factory.DefaultDeviceSettings);
             Settings.Autorun = true;
-            Settings.FiscalRegisterTaxItems.Add(new FiscalRegisterTaxItem("Д", true, false, 0m, "Д"));
             SavedSettings.Choose(Settings, "DeviceConnectionChoiceSetting", connection);
             if (connection == "COM")
             {

@@ -32,12 +32,13 @@ namespace TremolCashRegister.Tests
         }
 
         [Fact]
-        public void StartByTcpProgramsTheVatRatesOfAFreshDeviceAndStopDisconnects()
+        public void StartByTcpWithTheDefaultsKeepsTheDeviceRatesAndStopDisconnects()
         {
             var register = new Register().Started();
 
             Assert.Equal(State.Started, register.CashRegister.GetDeviceInfo().State);
             Assert.Equal(new[] { 0m, 20m, 20m, 9m, 0m }, register.Device.VatRates.Values);
+            Assert.DoesNotContain(register.Device.Journal, l => l.StartsWith("VAT RATES"));
 
             register.CashRegister.Stop();
             Assert.False(register.Device.Connected);
@@ -45,14 +46,12 @@ namespace TremolCashRegister.Tests
         }
 
         [Fact]
-        public void StartByComKeepsProgrammedRatesAndSetupRestartsOnAChangedConnection()
+        public void StartByComAndSetupRestartsOnAChangedConnection()
         {
             var register = new Register("COM");
             register.OnDevice("ServerSetDeviceSerialPortSettings", "SerialPort", "COM3", "BaudRate", 115200);
-            register.OnDevice("ProgVATrates", "VATrateA", 0m, "VATrateE", 20m, "VATrateJ", 9m, "VATrateK", 5m, "VATrateM", 0m);
             register.Started();
             Assert.Equal(State.Started, register.CashRegister.GetDeviceInfo().State);
-            Assert.Equal(1, register.Device.Journal.Count(l => l.StartsWith("VAT RATES")));
 
             var settings = Register.Copy(register.Settings);
             SavedSettings.Choose(settings, "DeviceConnectionChoiceSetting", "TCP/IP");

@@ -4,7 +4,7 @@ namespace Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes
     /// Options sent with the device commands; each value is the character code the device reads.
     /// </summary>
     public enum OptionZeroing { Zeroing = 'Z', Without_zeroing = 'X' }
-    public enum OptionDisplay { No = '0', Yes = '1' }
+    public enum OptionDisplay { Yes = '1' }
     public enum OptionReceiptFormat { Brief = '0', Detailed = '1', Full = '2' }
     public enum OptionFiscalRcpPrintType { Step_by_step_printing = '0' }
     public enum OptionVATClass { VAT_Class_A = 'А', VAT_Class_B = 'Б', VAT_Class_C = 'В', VAT_Class_D = 'Г' }
@@ -12,8 +12,8 @@ namespace Brarovo.Front.Api.MelveLio.TremolCashRegisterTypes
     public enum OptionPayType { Cash = '0' }
     public enum OptionChange { Without_Change = '1' }
     public enum OptionChangeType { Change_In_Cash = '0', Change_On_V = '1', NoChange = '2' }
-    public enum PrintAvailability { No = '0', Yes = '1' }
-    public enum OptionPrintVAT { No = '0', Yes = '1' }
+    public enum PrintAvailability { Yes = '1' }
+    public enum OptionPrintVAT { Yes = '1' }
     public enum OptionStornoRcpPrintType { StepByStepPrinting = '@' }
     public enum OptionStornoReason { OperatorError = '0' }
     public enum OptionInvoicePrintType { Step_by_step_printing = '@' }
