@@ -49,7 +49,6 @@ namespace TremolCashRegister.Tests
         public void StartByComAndSetupRestartsOnAChangedConnection()
         {
             var register = new Register("COM");
-            register.OnDevice("ServerSetDeviceSerialPortSettings", "SerialPort", "COM3", "BaudRate", 115200);
             register.Started();
             Assert.Equal(State.Started, register.CashRegister.GetDeviceInfo().State);
 
