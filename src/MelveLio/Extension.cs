@@ -76,12 +76,12 @@ namespace Brarovo.Front.Api.MelveLio
         /// </summary>
         public static decimal GetTaxByName(this string taxName)
         {
-            // Compares each entry itself to the name, not its VatName; when nothing matches, the
-            // default VAT entry is used instead.
-            var tax = VatRates.VatList.FirstOrDefault(xx => xx.Equals(taxName));
+            // Compares each entry's VatName to the name; when nothing matches, the default VAT
+            // entry is used instead.
+            var tax = VatRates.VatList.FirstOrDefault(xx => xx.VatName.Equals(taxName));
             if (tax == null)
             {
-                tax = VatRates.VatList.FirstOrDefault(xx => xx.Equals(PluginHelpers.DefaultVAT));
+                tax = VatRates.VatList.FirstOrDefault(xx => xx.VatName.Equals(PluginHelpers.DefaultVAT));
             }
             return tax.VatValue;
         }

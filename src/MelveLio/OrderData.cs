@@ -71,7 +71,7 @@ namespace Brarovo.Front.Api.MelveLio
                     IsPrepay = false,
                     Name = PluginContext.Operations.GetPaymentTypes().FirstOrDefault(x => x.IsEnabled && x.Kind == PaymentTypeKind.Cash)?.Name,
                     PaymentTypeKind = PaymentTypeKind.Cash,
-                    Sum = chequeTask.CashPayment
+                    Sum = Multiplier * chequeTask.CashPayment
                 }
             };
         }

@@ -324,8 +324,9 @@ namespace Brarovo.Front.Api.MelveLio
                             // k is this payment's share of the order's paid sum. It is used to
                             // split the order's gross sum across the payments in proportion. For
                             // example, with gross 120, result 100 and card 40, k is 0.4, so card
-                            // sales are 48, discount 8 and net 40.
-                            var k = (S.Sum ?? 0) / item.ResultSum;
+                            // sales are 48, discount 8 and net 40. An order with nothing to pay
+                            // has no share to split, so k is 0.
+                            var k = item.ResultSum == 0 ? 0 : (S.Sum ?? 0) / item.ResultSum;
 
                             totalSumP += item.FullSum * k;
                         }
@@ -443,7 +444,7 @@ namespace Brarovo.Front.Api.MelveLio
 
         /// <summary>
         /// Enumerating the elements here runs the lazy generators. Unlike PrintMarkupDocument, a
-        /// missing printer throws instead of only being logged.
+        /// missing printer throws instead of only being logged; a failed print throws as there.
         /// </summary>
         public static void PrintSlip(IEnumerable<XElement> elements)
         {
@@ -462,7 +463,10 @@ namespace Brarovo.Front.Api.MelveLio
                 PluginContext.Log.Error("PrintSlip :: Receipt printer not configured.");
                 throw new DeviceException(Language.PrintSlip_ReceiptPrinterNotConfigured);
             }
-            PluginContext.Operations.Print(printer, document);
+            if (!PluginContext.Operations.Print(printer, document))
+            {
+                throw new DeviceException(1001, "Slip not printed. Printing device failed.");
+            }
         }
 
         /// <summary>

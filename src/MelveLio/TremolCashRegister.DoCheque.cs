@@ -73,10 +73,10 @@ namespace Brarovo.Front.Api.MelveLio
                         {
                             var itemName = sale.Name;
                             itemName = Regex.Replace(itemName, "[^0-9a-zA-Z ]+", "");
-                            // Names longer than 30 characters are cut to 29, e.g. a 35-character
-                            // name prints its first 29.
+                            // Names longer than 30 characters are cut to 30, e.g. a 35-character
+                            // name prints its first 30.
                             if (itemName.Length > 30)
-                                itemName = itemName.Substring(0, 29);
+                                itemName = itemName.Substring(0, 30);
 
                             // The sale's tax id is tried first, then the default VAT name; if
                             // neither matches, vatRates is null and the sale throws, cancelling
@@ -111,17 +111,17 @@ namespace Brarovo.Front.Api.MelveLio
         }
 
         /// <summary>
-        /// The slip is printed and the cheque stored only after the device has closed the receipt;
-        /// a failure in printing stops the database write.
+        /// The cheque is stored and the slip printed only after the device has closed the receipt;
+        /// it is stored before printing, so a failure in printing loses no fiscalised cheque.
         /// </summary>
         public CashRegisterResult DoCheque(ChequeTask chequeTask, IViewManager viewManager)
         {
             var (order, formatXml, checkCloseInfo, zFPDateTime, vatTotalizers) = TremolWorkerAction(chequeTask);
             var element = PluginHelpers.GenerateSlip(order, formatXml, printer.PINNumber, checkCloseInfo, printer.SerialNumber, zFPDateTime);
-            PluginHelpers.PrintSlip(element);
             PluginHelpers.TremolStorage.AddChequeToDb(order, chequeTask.OrderNumber,
                 chequeTask.IsCancellation || chequeTask.IsRefund,
                 null, element, printer.SerialNumber, checkCloseInfo.InvoiceNum);
+            PluginHelpers.PrintSlip(element);
 
             var result = GetCashRegisterData();
             result.ChequeVatTotalizers = vatTotalizers;

@@ -118,7 +118,7 @@ namespace Brarovo.Front.Api.MelveLio
             return new DeviceInfo
             {
                 State = this.state,
-                Comment = Language.GetDeviceInfo_Online,
+                Comment = state == State.Online ? Language.GetDeviceInfo_Online : state.ToString(),
                 Settings = this.cashRegisterSettings
             };
         }

@@ -25,7 +25,8 @@ namespace Brarovo.Front.Api.Data
 namespace Brarovo.Front.Api.Data.Print
 {
     public interface IPrinterRef { string Name { get; } }
-    public class PrinterRef : IPrinterRef { public string Name { get; set; } }
+    /// <summary>A printer; one out of paper prints nothing.</summary>
+    public class PrinterRef : IPrinterRef { public string Name { get; set; } public bool OutOfPaper { get; set; } }
 
     public class Document
     {

@@ -1,7 +1,8 @@
 // Stand-in for the Brarovo Front itself: a plain in-memory host behind PluginContext. The program
 // that loads a plug-in (the example, the tests) sets it up: terminal culture, data folder, orders,
 // payment types, printers and report documents. Printing writes the document's markup out and keeps
-// it. Its licence server always refuses, so RegisterCashRegisterFactory throws.
+// it; a printer out of paper prints nothing. Its licence server always refuses, so
+// RegisterCashRegisterFactory throws.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -123,6 +124,10 @@ namespace Brarovo.Front.Api
 
         public bool Print(IPrinterRef printer, Document document)
         {
+            if (printer is PrinterRef { OutOfPaper: true })
+            {
+                return false;
+            }
             Console.WriteLine($"--- printed to {printer.Name} ---{Environment.NewLine}{document.Markup}");
             Printed.Add(Tuple.Create(printer, document));
             return true;

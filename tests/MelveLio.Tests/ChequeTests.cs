@@ -1,4 +1,8 @@
+using System;
 using System.Linq;
+using System.Xml.Linq;
+using Brarovo.Front.Api.Data.Payments;
+using Brarovo.Front.Api.Data.Print;
 using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.Exceptions;
 using Brarovo.Front.Api.MelveLio;
@@ -19,7 +23,7 @@ namespace MelveLio.Tests
             var receipt = register.Device.Closed.Single();
             Assert.Equal("RECEIPT", receipt.Kind);
             Assert.Equal("17", receipt.TraderSystemInvNum);
-            Assert.Equal(new[] { "Espresso", "Milk", "Bread  Butter with a very lon" }, receipt.Lines.Select(l => l.Name));
+            Assert.Equal(new[] { "Espresso", "Milk", "Bread  Butter with a very long" }, receipt.Lines.Select(l => l.Name));
             Assert.Equal(new[] { 'A', 'A', 'B' }, receipt.Lines.Select(l => l.VatGroup));
             Assert.Equal(-10m, receipt.Lines[0].Discount);
             Assert.Equal(120m, receipt.Total);
@@ -78,15 +82,22 @@ namespace MelveLio.Tests
         }
 
         [Fact]
-        public void SlipWithNoPrinterChosenIsRefusedAndNothingStored()
+        public void SlipNotPrintedIsRefusedAndTheFiscalizedChequeStillStored()
         {
             var register = new Register(printer: "0").Started();
+            var sale = Orders.Sale(register.Front);
 
-            Assert.Throws<DeviceException>(() => register.CashRegister.DoCheque(Orders.Sale(register.Front), null));
+            Assert.Throws<DeviceException>(() => register.CashRegister.DoCheque(sale, null));
 
             Assert.Empty(register.Front.Printed);
-            Assert.Empty(PluginHelpers.TremolStorage.GetAllOrders());
-            Assert.Equal(0m, register.OpenedShift.TotalIncomeSum);
+            Assert.Equal(17, PluginHelpers.TremolStorage.GetOrderById(sale.OrderId, false).OrderNumber);
+            Assert.Equal(120m, register.OpenedShift.TotalIncomeSum);
+
+            var outOfPaper = new Register().Started();
+            ((PrinterRef)outOfPaper.Front.ReceiptPrinter).OutOfPaper = true;
+            var second = Orders.Sale(outOfPaper.Front);
+            Assert.Throws<DeviceException>(() => outOfPaper.CashRegister.DoCheque(second, null));
+            Assert.NotNull(PluginHelpers.TremolStorage.GetOrderById(second.OrderId, false));
         }
 
         [Fact]
@@ -120,6 +131,24 @@ namespace MelveLio.Tests
             Assert.Null(register.OpenedShift);
             Assert.Equal(70m, z.CashSum);
             Assert.Equal(120m, z.TotalIncomeSum);
+        }
+
+        [Fact]
+        public void XzSlipSharesEachOrderOutByItsPaymentsAndTakesAFullyDiscountedOrder()
+        {
+            var register = new Register().Started();
+            register.CashRegister.DoCheque(Orders.Sale(register.Front), null);
+            var free = new OrderData { OrderId = Guid.NewGuid(), FullSum = 50m, ResultSum = 0m };
+            free.Payments.Add(new Payment { Name = "Cash", Sum = 0m, PaymentTypeKind = PaymentTypeKind.Cash });
+            PluginHelpers.TremolStorage.AddChequeToDb(free, 18, false, null, new XElement[0], "ZK000001", "");
+
+            var pairs = PluginHelpers.GenerateXzReportSlip(new User(), 1, true).Where(e => e.Name == "pair")
+                .ToLookup(p => (string)p.Attribute("left"), p => (string)p.Attribute("right"));
+
+            Assert.Equal("70.00", pairs["Cash NET SALES:"].Single());
+            Assert.Equal("54.17", pairs["Card SALES:"].Single());
+            Assert.Equal("180.00", pairs["TOTAL SALES:"].Single());
+            Assert.Equal("60.00", pairs["TOTAL DISCOUNT:"].Single());
         }
     }
 }

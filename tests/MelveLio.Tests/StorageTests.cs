@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Brarovo.Front.Api.Data.Device.Settings;
 using Brarovo.Front.Api.MelveLio;
+using Tests;
 using Xunit;
 
 namespace MelveLio.Tests
@@ -25,6 +26,17 @@ namespace MelveLio.Tests
             Assert.Null(shift.Closed);
             Assert.Equal(0m, shift.CashSum);
             Assert.Empty(shift.Orders);
+        }
+
+        [Fact]
+        public void TaxByNameIsTheGroupsRateOrTheChosenDefaultGroups()
+        {
+            var register = new Register();
+            SavedSettings.Choose(register.Settings, "DefaultVAT", "B");
+            register.Started();
+
+            Assert.Equal(0m, "C".GetTaxByName());
+            Assert.Equal(8m, "Z".GetTaxByName());
         }
     }
 }

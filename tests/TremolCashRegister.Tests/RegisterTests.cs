@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Brarovo.Front.Api.Data.Device;
 using Brarovo.Front.Api.Data.Device.Settings;
@@ -34,7 +35,14 @@ namespace TremolCashRegister.Tests
         [Fact]
         public void StartByTcpWithTheDefaultsKeepsTheDeviceRatesAndStopDisconnects()
         {
-            var register = new Register().Started();
+            var register = new Register();
+            var other = Register.Copy(register.Settings);
+            SavedSettings.Choose(other, "DeviceConnectionChoiceSetting", "COM");
+            Register.Number(other, "ComPortSetting").Value = 4;
+            register.Started();
+            register.Factory.Create(Guid.NewGuid(), other);
+            register.CashRegister.Stop();
+            register.CashRegister.Start();
 
             Assert.Equal(State.Started, register.CashRegister.GetDeviceInfo().State);
             Assert.Equal(new[] { 0m, 20m, 20m, 9m, 0m }, register.Device.VatRates.Values);
@@ -63,6 +71,10 @@ namespace TremolCashRegister.Tests
             Register.Number(wrongPort.Settings, "ComPortSetting").Value = 4;
             Assert.Throws<DeviceNotStartedException>(() => wrongPort.Started());
             Assert.Equal(State.Stopped, wrongPort.CashRegister.GetDeviceInfo().State);
+
+            var noBaudRate = new Register("COM");
+            SavedSettings.Choose(noBaudRate.Settings, "TremolCashRegisterCOMBaudRate", null);
+            Assert.Throws<DeviceNotStartedException>(() => noBaudRate.Started());
         }
 
         [Fact]
@@ -76,7 +88,7 @@ namespace TremolCashRegister.Tests
             Assert.Contains("RECEIPT CANCELLED", register.Device.Journal);
 
             register.CashRegister.Stop();
-            Assert.Throws<PaymentActionFailedException>(() => register.CashRegister.DoOpenSession(new OpenSessionTask(), new User(), null));
+            Assert.Throws<DeviceNotStartedException>(() => register.CashRegister.DoOpenSession(new OpenSessionTask(), new User(), null));
         }
 
         [Fact]

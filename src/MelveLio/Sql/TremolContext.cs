@@ -321,7 +321,8 @@ namespace Brarovo.Front.Api.MelveLio.Sql
         }
 
         /// <summary>
-        /// Runs on the single shared context under a per-instance lock. Any exception is logged
+        /// Runs on the single shared context under the static lock the void overload takes too, so
+        /// every operation on it is serialized. Any exception is logged
         /// together with its chain of inner exceptions and rethrown as a plain "Database Error", so
         /// callers see only that message. Nested calls re-enter the same lock, which Monitor allows
         /// on the same thread.
@@ -330,7 +331,7 @@ namespace Brarovo.Front.Api.MelveLio.Sql
         {
             try
             {
-                lock (lockShiftControlDBContext)
+                lock (lockShiftControlDBContext1)
                 {
                     return func.Invoke();
                 }
@@ -343,9 +344,9 @@ namespace Brarovo.Front.Api.MelveLio.Sql
         }
 
         /// <summary>
-        /// This overload is static and takes a different static lock than the generic one. The void
-        /// operations (AddChequeToDb, ChangeShiftSum) hold this lock and also the instance lock
-        /// once they call the generic helpers inside.
+        /// This overload is static and takes the same static lock as the generic one. The void
+        /// operations (AddChequeToDb, ChangeShiftSum) hold it while they call the generic helpers
+        /// inside.
         /// </summary>
         private static void ExecuteDatabaseOperation(Action action)
         {

@@ -202,7 +202,7 @@ namespace Brarovo.Front.Api.MelveLio.Tremol
             try
             {
                 
-                lock (lockExecuteCommand3)
+                lock (lockExecuteCommand1)
                 {
                     action.Invoke();
                 }
@@ -223,7 +223,7 @@ namespace Brarovo.Front.Api.MelveLio.Tremol
         {
             try
             {
-                lock (lockExecuteCommand4)
+                lock (lockExecuteCommand1)
                 {
                     return func.Invoke();
                 }

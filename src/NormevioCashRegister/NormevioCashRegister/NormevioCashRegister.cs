@@ -36,8 +36,8 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
                     OptionInvoicePrintType.Step_by_step_printing,
                     chequeTask.OrderNumber.ToString(),
                     chequeTask?.CustomerDetailsInfo?.Name ?? string.Empty,
-                    chequeTask?.CustomerDetailsInfo.Code?.Trim() ?? DEFAULT_VALUE,
-                    chequeTask?.CustomerDetailsInfo.AccountingReasonCode ?? DEFAULT_VALUE,
+                    chequeTask?.CustomerDetailsInfo?.Code?.Trim() ?? DEFAULT_VALUE,
+                    chequeTask?.CustomerDetailsInfo?.AccountingReasonCode ?? DEFAULT_VALUE,
                     SalesHelper.GetCustomerAddress(chequeTask?.CustomerDetailsInfo),
                     OptionUICType.NRA_Official_Number,
                     uicInvoiceCode

@@ -66,6 +66,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
 				PluginContext.Log.Error(e.Message ?? "");
 				_state = State.CriticalError;
 				Stop();
+				throw new DeviceNotStartedException(Resource.ConnectionFailedString);
 			}
 		}
 

@@ -62,7 +62,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
         /// </summary>
         public static dynamic fP = null;
 
-        private static TremolCashRegisterSettings _tremolCashRegisterSettings = null;
+        private TremolCashRegisterSettings _tremolCashRegisterSettings = null;
 
         /// <summary>
         /// Конструктор
@@ -74,8 +74,6 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
             _deviceId = deviceId;
             _cashRegisterSettings = cashRegisterSettings;
             _storage = new MelveLio.Storage.Storage();
-            // This static field is overwritten by each new instance, so the most recently
-            // constructed register's settings apply to all of them.
             _tremolCashRegisterSettings = new TremolCashRegisterSettings(cashRegisterSettings);
         }
 
@@ -149,6 +147,10 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
 
         private void CheckStarted()
         {
+            if (_state != Data.Device.State.Started)
+            {
+                throw new DeviceNotStartedException(Resource.ResourceManager.GetString("DeviceNotStartedString", CultureInfo.CurrentCulture));
+            }
             StatusRes status = null;
             FiscalCommand(() =>
             {
@@ -156,17 +158,10 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
             });
 
             // A command failure has already thrown before this point, so status is set here; an
-            // open receipt or fiscal memory error left from earlier work is cancelled before the
-            // started check.
+            // open receipt or fiscal memory error left from earlier work is cancelled.
             if (status.FM_error || status.Opened_Fiscal_Receipt)
             {
                 ExecuteReceipt.CancelReceipt(fP);
-            }
-            // The device is queried and any open receipt cancelled even when the driver is not
-            // started; the not-started exception comes only after that.
-            if (_state != Data.Device.State.Started)
-            {
-                throw new DeviceNotStartedException(Resource.ResourceManager.GetString("DeviceNotStartedString", CultureInfo.CurrentCulture));
             }
         }
 
