@@ -59,14 +59,14 @@ namespace Brarovo.Front.Api.MelveLio
                 else
                     printer.OpenReceipt(chequeTask.OrderNumber.ToString());
 
-                OrderData order1 = null;
+                OrderData orderData = null;
                 if (doPayOut)
-                    order1 = new OrderData(chequeTask, true);
+                    orderData = new OrderData(chequeTask, true);
                 else
-                    order1 = new OrderData(chequeTask);
+                    orderData = new OrderData(chequeTask);
                 // Credit notes are opened and closed with no item lines sold.
                 if (!chequeTask.IsCancellation && !chequeTask.IsRefund)
-                    foreach (var sale in order1.Sales)
+                    foreach (var sale in orderData.Sales)
                     {
                         // Zero-sum lines are skipped, so free items never reach the device.
                         if (sale.Sum != 0)
@@ -96,7 +96,7 @@ namespace Brarovo.Front.Api.MelveLio
                 // not the local one.
                 var zFPDateTime = printer.ReadDateTime();
                 var closeReceiptInfo = printer.CloseReceipt();
-                result = (order1, typeOfReceipt, closeReceiptInfo, zFPDateTime, chequeVatTotalizers);
+                result = (orderData, typeOfReceipt, closeReceiptInfo, zFPDateTime, chequeVatTotalizers);
             }
             catch (Exception e)
             {

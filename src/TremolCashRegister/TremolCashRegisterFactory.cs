@@ -133,19 +133,19 @@ namespace Brarovo.Front.Api.TremolCashRegister
         /// </summary>
         private List<FiscalRegisterPaymentType> GetPaymentTypes()
         {
-            var myLIst = new List<FiscalRegisterPaymentType>();
+            var paymentTypes = new List<FiscalRegisterPaymentType>();
 
             foreach (var item in Enum.GetNames(typeof(PaymentMode)))
             {
                 Enum.TryParse(item, out PaymentMode PayMode);
-                myLIst.Add(new FiscalRegisterPaymentType
+                paymentTypes.Add(new FiscalRegisterPaymentType
                 {
                     Id = ((int)PayMode).ToString(),
                     Name = PayMode.ToString()
                 });
             }
 
-            return myLIst;
+            return paymentTypes;
         }
 
         /// <summary>

@@ -25,12 +25,12 @@ namespace Brarovo.Front.Api.MelveLio.Tremol
         public string SerialNumber;
         public string PINNumber;
 
-        public TremolWorker(string serverddress)
+        public TremolWorker(string serverAddress)
         {
-            serverddress += serverddress.EndsWith("/") ? "" : "/";
+            serverAddress += serverAddress.EndsWith("/") ? "" : "/";
             fp = new FP
             {
-                ServerAddress = serverddress
+                ServerAddress = serverAddress
             };
             if (PluginHelpers.DebugModeFull)
             {

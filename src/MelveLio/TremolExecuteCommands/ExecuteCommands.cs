@@ -89,9 +89,9 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
                 });
         }
 
-        internal static void ReadFP(FPcore fPcore, out FMfreeRecords fMfreeRecords)
+        internal static void ReadFP(FPcore fPcore, out FMfreeRecords fmFreeRecords)
         {
-            fMfreeRecords = fPcore.CreateRes<FMfreeRecords>(fPcore.Do("ReadFMfreeRecords"));
+            fmFreeRecords = fPcore.CreateRes<FMfreeRecords>(fPcore.Do("ReadFMfreeRecords"));
         }
 
         internal static void ReadDailySaleAndStornoAmountsByVAT(FPcore fP, out ReadDailySaleAndStornoAmountsByVAT dailyReceived)
@@ -148,7 +148,7 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
         /// <summary>
         /// Storage is always J1; the receipt numbers are passed through without a range check.
         /// </summary>
-        internal static void PrintOrStoreEJByRcpNum(FPcore fPcore, int startPcpNum, int endPcpNum)
+        internal static void PrintOrStoreEJByRcpNum(FPcore fPcore, int startRcpNum, int endRcpNum)
         {
             var optionReportStorag = "J1";
             
@@ -156,8 +156,8 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
                 new object[]
                 {
                     "OptionReportStorage", optionReportStorag,
-                    "StartRcpNum", startPcpNum,
-                    "EndRcpNum", endPcpNum
+                    "StartRcpNum", startRcpNum,
+                    "EndRcpNum", endRcpNum
                 });
         }
     }

@@ -12,7 +12,7 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
         /// All customer fields are forwarded as given, with no checks on empty or null values.
         /// </summary>
         internal static void OpenInvoiceWithFreeCustomerData(FPcore fPcore, decimal operNum, string operPass, OptionInvoicePrintType optionInvoicePrint, string recipient,
-            string buyer, string vATNumber, string UIC, string address, OptionUICType optionUICType, string uniqueReceiptNumber)
+            string buyer, string vatNumber, string UIC, string address, OptionUICType optionUICType, string uniqueReceiptNumber)
         {
             fPcore.Do("OpenInvoiceWithFreeCustomerData", 
                 new object[]
@@ -22,7 +22,7 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
                     "OptionInvoicePrintType", optionInvoicePrint,
                     "Recipient", recipient,
                     "Buyer", buyer,
-                    "VATNumber", vATNumber,
+                    "VATNumber", vatNumber,
                     "UIC", UIC,
                     "Address", address,
                     "OptionUICType", optionUICType,

@@ -11,17 +11,17 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
         /// Five rates are set in a single command, so every rate must be supplied even when only
         /// one changes.
         /// </summary>
-        internal static void ProgVATrates(FPcore fPcore, string password, decimal vATrateA, decimal vATrateE, decimal vATrateJ, decimal vATrateK, decimal vATrateM)
+        internal static void ProgVATrates(FPcore fPcore, string password, decimal vatRateA, decimal vatRateE, decimal vatRateJ, decimal vatRateK, decimal vatRateM)
         {
             fPcore.Do("ProgVATrates",
                 new object[]
                 {
                     "Password", password,
-                    "VATrateA", vATrateA,
-                    "VATrateE", vATrateE,
-                    "VATrateJ", vATrateJ,
-                    "VATrateK", vATrateK,
-                    "VATrateM", vATrateM,
+                    "VATrateA", vatRateA,
+                    "VATrateE", vatRateE,
+                    "VATrateJ", vatRateJ,
+                    "VATrateK", vatRateK,
+                    "VATrateM", vatRateM,
                 }
             );
         }
@@ -29,9 +29,9 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
         /// <summary>
         /// Assigns the out parameter and returns the same result.
         /// </summary>
-        internal static VATratesRes ReadVATrates(FPcore fPcore, out VATratesRes vATratesRes)
+        internal static VATratesRes ReadVATrates(FPcore fPcore, out VATratesRes vatRatesRes)
         {
-            return vATratesRes = fPcore.CreateRes<VATratesRes>(fPcore.Do("ReadVATrates"));
+            return vatRatesRes = fPcore.CreateRes<VATratesRes>(fPcore.Do("ReadVATrates"));
         }
     }
 }

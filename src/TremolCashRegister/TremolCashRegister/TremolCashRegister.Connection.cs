@@ -55,7 +55,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
         /// <summary>
         /// Ппроль ККМ
         /// </summary>
-        private static string _pASSWORD = "0000";
+        private static string _password = "0000";
 
         /// <summary>
         /// Объект ККМ Tremol
@@ -101,7 +101,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
                 {
                     PluginContext.Log.Info(string.Format("{0} :: Connecting by TCP/IP to {1}:{2}", MethodBase.GetCurrentMethod().Name, _ipAddress, _ipPort));
 
-                    fP.ServerSetDeviceTcpSettings(_ipAddress, _ipPort, _pASSWORD);
+                    fP.ServerSetDeviceTcpSettings(_ipAddress, _ipPort, _password);
                 }
             }
             catch (SException e)

@@ -86,33 +86,33 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister {
 
             // Saving happens only after the receipt has closed, so it stores the receipt number
             // and sale code set while opening the receipt.
-            SalesHelper.SaveOrderEntity(chequeTask, _storage, _fiscalReceiptCount, _uNP);
+            SalesHelper.SaveOrderEntity(chequeTask, _storage, _fiscalReceiptCount, _unp);
             PluginHelpers.Debug(PluginContext.Log, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} :: {DeviceId} ({DeviceName}) finished.");
             return GetCashRegisterData();
         }
 
         private void OpenFiscalReceipt()
         {
-            dynamic fLastReceiptSfiscalNumber = null;
-            int fLastReceiptSfiscalNumberInt = 0;
+            dynamic lastReceiptNumber = null;
+            int lastReceiptNumberInt = 0;
             try
             {
                 PluginHelpers.Debug(PluginContext.Log, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} :: started");
                 OptionReceiptFormat formatFiscalReceipt = OptionReceiptFormat.Brief;
                 OptionFiscalRcpPrintType printTypeFiscal = OptionFiscalRcpPrintType.Step_by_step_printing;
                 
-                fLastReceiptSfiscalNumber = ExecuteCommands.ReadLastReceiptNum(fP);
+                lastReceiptNumber = ExecuteCommands.ReadLastReceiptNum(fP);
                 // A failed parse leaves the value at 0 without raising an error.
-                int.TryParse(fLastReceiptSfiscalNumber, out fLastReceiptSfiscalNumberInt);
+                int.TryParse(lastReceiptNumber, out lastReceiptNumberInt);
 
                 // The unique sale code is derived from the last receipt number read just above, so
                 // the read must happen before the new receipt is opened.
-                _uNP = SalesHelper.GetUIC(fP, fLastReceiptSfiscalNumberInt, OPER_PASS);
+                _unp = SalesHelper.GetUIC(fP, lastReceiptNumberInt, OPER_PASS);
                 
                 // The new receipt is assumed to take the next number after the last one, e.g. last
                 // "41" gives "42"; if the read fails to parse, the count starts from 0 and becomes
                 // "1".
-                _fiscalReceiptCount = (fLastReceiptSfiscalNumberInt + 1).ToString();
+                _fiscalReceiptCount = (lastReceiptNumberInt + 1).ToString();
               
                 FiscalCommand(
                        (Action)(() =>
@@ -163,7 +163,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister {
                 EndFiscalOperation();
             }
 
-            SalesHelper.SaveOrderEntity(chequeTask, _storage, _fiscalReceiptCount, _uNP);
+            SalesHelper.SaveOrderEntity(chequeTask, _storage, _fiscalReceiptCount, _unp);
             PluginHelpers.Debug(PluginContext.Log, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} :: {DeviceId} ({DeviceName}) finished.");
             return GetCashRegisterData();
         }

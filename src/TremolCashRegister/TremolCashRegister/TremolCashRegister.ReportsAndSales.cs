@@ -78,7 +78,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
             // Check cancel operation
             if (IsChequeOperationSuccessful(chequeTask, context)) return GetCashRegisterData();
             // empty number fiscal and FRH Releaver response fields
-            SalesHelper.EmptyFields(ref _fiscalReceiptCount, ref _uNP);
+            SalesHelper.EmptyFields(ref _fiscalReceiptCount, ref _unp);
             PluginHelpers.Debug(PluginContext.Log, chequeTask);
             // Refund?
             if (SalesHelper.IsRefund(chequeTask))

@@ -48,7 +48,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
         private string _baudRate;
         private readonly Storage _storage;
         private string _fiscalReceiptCount = "";
-        private string _uNP = "";
+        private string _unp = "";
         private const string FR_PROCESS_NAME = "FPcore";
         /// <summary>
         /// Percentage discount value used when no other value is given.
