@@ -81,7 +81,7 @@ namespace Brarovo.Front.Api.MelveLio
                             // The sale's tax id is tried first, then the default VAT name; if
                             // neither matches, vatRates is null and the sale throws, cancelling
                             // the receipt.
-                            var vatRates = VatRates.VatList.FirstOrDefault(x => x.VatName.Equals(sale.TaxId)); ;
+                            var vatRates = VatRates.VatList.FirstOrDefault(x => x.VatName.Equals(sale.TaxId));
                             if (vatRates == null)
                                 vatRates = VatRates.VatList.FirstOrDefault(x => x.VatName.Equals(PluginHelpers.DefaultVAT));
 

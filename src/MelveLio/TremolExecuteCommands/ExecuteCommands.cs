@@ -150,12 +150,10 @@ namespace Brarovo.Front.Api.MelveLio.TremolExecuteCommands
         /// </summary>
         internal static void PrintOrStoreEJByRcpNum(FPcore fPcore, int startRcpNum, int endRcpNum)
         {
-            var optionReportStorag = "J1";
-            
             fPcore.Do("PrintOrStoreEJByRcpNum",
                 new object[]
                 {
-                    "OptionReportStorage", optionReportStorag,
+                    "OptionReportStorage", "J1",
                     "StartRcpNum", startRcpNum,
                     "EndRcpNum", endRcpNum
                 });

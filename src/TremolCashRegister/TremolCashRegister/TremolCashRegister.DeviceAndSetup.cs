@@ -219,11 +219,10 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
             // Only the total takings are read, which skips the extra VAT storno query. The cash
             // sum is zero and is not stored.
             GetCashAndTotalIncomeSums(out totalIncomeSum, out cashSum, false);
-            VerifierState verifierState = new VerifierState()
+            return new VerifierState()
             {
                 TotalIncomeSum = totalIncomeSum
             };
-            return verifierState;
         }
 
         private static VerifierState GetStateBefore(IOperationDataContext operationDataContext)
@@ -258,7 +257,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
 
             PluginTextHelpers.PrintNonFiscalList(
                 fP,
-                1,
+                OPER_NUMB,
                 OPER_PASS,
                 receiptText
             );

@@ -28,7 +28,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister {
                 PluginHelpers.Debug(PluginContext.Log, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} {DeviceId} ({DeviceName}):: {sale.Name}");
                 // A rejected sale cancels the open receipt before throwing, so no half-filled
                 // receipt stays open on the device.
-                FiscalCommand((Action)(() => ExecuteReceipt.CancelReceipt(fP)));
+                FiscalCommand(() => ExecuteReceipt.CancelReceipt(fP));
                 throw new PaymentActionFailedException(Resource.UnknownTaxRateString, false);
             }
         }
@@ -51,7 +51,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister {
             {
                 // Each line is printed as a separate device command, and a null entry is passed on
                 // as null after the trim.
-                FiscalCommand((Action)(() => ExecuteCommands.PrintTextAfterTotal(fP, text?.Trim())));
+                FiscalCommand(() => ExecuteCommands.PrintTextAfterTotal(fP, text?.Trim()));
             }
         }
        #endregion
@@ -115,12 +115,12 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister {
                 _fiscalReceiptCount = (lastReceiptNumberInt + 1).ToString();
               
                 FiscalCommand(
-                       (Action)(() =>
+                       () =>
                             ExecuteReceiptFiscal.Open(fP,
-                            1,
+                            OPER_NUMB,
                             OPER_PASS,
                             formatFiscalReceipt,
-                            printTypeFiscal)));
+                            printTypeFiscal));
                 PluginHelpers.Debug(PluginContext.Log, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} :: finished ");
           
             }
@@ -135,7 +135,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister {
         
         public CashRegisterResult DoFiscalInvoice(ChequeTask chequeTask, Brarovo.Front.Api.UI.IViewManager viewManager, IOperationDataContext operationDataContext)
         {
-            PluginHelpers.Debug(PluginContext.Log, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} :: {DeviceId} ({DeviceName}) started."); ;
+            PluginHelpers.Debug(PluginContext.Log, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} :: {DeviceId} ({DeviceName}) started.");
             // An invoice needs valid customer details and is refused before anything is sent to
             // the device.
             if (!SalesValidator.ValidateCustomer(chequeTask.CustomerDetailsInfo))

@@ -39,7 +39,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
             {
                 ExecuteReceiptInvoice.OpenInvoiceWithFreeCustomerData(
                     fP,
-                    1,
+                    OPER_NUMB,
                     OPER_PASS,
                     OptionInvoicePrintType.Step_by_step_printing,
                     chequeTask.OrderNumber.ToString(),
@@ -105,9 +105,8 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
 
             // A refund needs the stored order, because its number and open time are printed on the
             // storno receipt; without it the refund fails before anything is sent to the printer.
-            var entity = _storage.TryGetDataContext(OrderId) ?? throw new Exceptions.PaymentActionFailedException(Resource.ReturnErrorString ?? "");
+            var orderEntity = _storage.TryGetDataContext(OrderId) ?? throw new Exceptions.PaymentActionFailedException(Resource.ReturnErrorString ?? "");
 
-            var orderEntity = entity;
             var optionReceiptFormat = OptionReceiptFormat.Detailed;
 
             ExecuteCommands.ReadFP(fP, out FMfreeRecords FreeRecord);
@@ -120,7 +119,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
             {
                 ExecuteReceipt.OpenStornoReceipt(
                     fP,
-                    1,
+                    OPER_NUMB,
                     OPER_PASS,
                     optionReceiptFormat,
                     OptionPrintVAT.Yes,

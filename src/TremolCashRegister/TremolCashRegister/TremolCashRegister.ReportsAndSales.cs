@@ -129,8 +129,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
                     totalDiscount -= prepaymentDiscount;
                     // The reduction is passed as a negative sum with a zero percent. Per-item
                     // discounts from GetDiscounts are not applied on this path.
-                    var result = -prepaymentDiscount;
-                    FiscalCommand(() => ExecuteReceipt.SellPLUSpecifiedVAT(fP, firstPartName, vatClass, sale.Price.Value, sale.Amount, 0, result));
+                    FiscalCommand(() => ExecuteReceipt.SellPLUSpecifiedVAT(fP, firstPartName, vatClass, sale.Price.Value, sale.Amount, 0, -prepaymentDiscount));
                 }
                 // Names longer than one line are split. The remainder is printed as text after the
                 // item line.
@@ -144,10 +143,9 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
         {
             PluginHelpers.Debug(PluginContext.Log, $"{MethodBase.GetCurrentMethod().Name} :: started");
             decimal resultSubtotal = 0;
-            OptionDisplay optionDisplay = OptionDisplay.Yes;
             // With the display option on, the subtotal is also shown on the device. The returned
             // sum is only logged.
-            FiscalCommand(() => ExecuteReceipt.Subtotal(fP, optionDisplay, out resultSubtotal));
+            FiscalCommand(() => ExecuteReceipt.Subtotal(fP, OptionDisplay.Yes, out resultSubtotal));
             PluginContext.Log.Info(JsonConvert.SerializeObject(resultSubtotal, Newtonsoft.Json.Formatting.Indented));
             PluginHelpers.Debug(PluginContext.Log, $"{MethodBase.GetCurrentMethod().Name} :: finished : deviceCode");
         }

@@ -134,9 +134,8 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
                         {
                             throw new PaymentActionFailedException(Resource.CommandUnSuccessfulString ?? "", false);
                         }
-                        ReportParameters detailedReportParameters = resultDetailedReport;
 
-                        PluginDirectIoHelpers.PrintReport(fP, detailedReportParameters);
+                        PluginDirectIoHelpers.PrintReport(fP, resultDetailedReport);
                         break;
                     case TremolCashRegisterTypes.DirectIoCommands.DailyReceivedSalesAmountsByOperatorRes:
                         PluginDirectIoHelpers.DailyReceivedSalesAmountsByOperatorRes(fP, OPER_NUMB, OPER_PASS);
@@ -154,9 +153,8 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
                         {
                             throw new PaymentActionFailedException(Resource.CommandUnSuccessfulString ?? "", false);
                         }
-                        ReportParameters briefFMPaymentsReportParameters = resultBriefFMPayments;
 
-                        PluginDirectIoHelpers.PrintReport(fP, briefFMPaymentsReportParameters, TremolCashRegisterTypes.DirectIoCommands.PrintBriefFMPaymentsReportByDate);
+                        PluginDirectIoHelpers.PrintReport(fP, resultBriefFMPayments, TremolCashRegisterTypes.DirectIoCommands.PrintBriefFMPaymentsReportByDate);
                         break;
                     case TremolCashRegisterTypes.DirectIoCommands.PrintOrStoreEJByRcpNum:
 
@@ -170,9 +168,8 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
                         {
                             throw new PaymentActionFailedException(Resource.CommandUnSuccessfulString ?? "", false);
                         }
-                        ReportParameters OrStoreEJByRcpNumReportParameters = resultOrStoreEJByRcpNum;
 
-                        PluginDirectIoHelpers.PrintReport(fP, OrStoreEJByRcpNumReportParameters, TremolCashRegisterTypes.DirectIoCommands.PrintOrStoreEJByRcpNum);
+                        PluginDirectIoHelpers.PrintReport(fP, resultOrStoreEJByRcpNum, TremolCashRegisterTypes.DirectIoCommands.PrintOrStoreEJByRcpNum);
                         break;
                 }
             }
