@@ -329,37 +329,37 @@ namespace Brarovo.Front.Api.MelveLio
                         }
 
                         // The secondary component follows the primary and shares its 0.5 amount.
-                        var secondadyComponent = compoundItem.SecondaryComponent;
-                        if (secondadyComponent != null)
+                        var secondaryComponent = compoundItem.SecondaryComponent;
+                        if (secondaryComponent != null)
                         {
-                            PluginContext.Log.Debug("FillSales (IOrderCompoundItemComponent.SecondaryComponent) :: " + secondadyComponent.Product.Name);
+                            PluginContext.Log.Debug("FillSales (IOrderCompoundItemComponent.SecondaryComponent) :: " + secondaryComponent.Product.Name);
                             var sale = new Sale
                             {
-                                Name = secondadyComponent.Product.Name,
-                                Discount = multiplier * (secondadyComponent.ResultSum - secondadyComponent.Price * secondAmount),
+                                Name = secondaryComponent.Product.Name,
+                                Discount = multiplier * (secondaryComponent.ResultSum - secondaryComponent.Price * secondAmount),
                                 Amount = secondAmount,
                                 GuestName = compoundItem.Guest?.Name ?? string.Empty,
-                                Price = multiplier * secondadyComponent.Price,
-                                Sum = multiplier * secondadyComponent.ResultSum,
-                                TaxId = GetTaxIdOrDefault(secondadyComponent.TaxPercent),
-                                VatPercent = GetTaxPercentOrDefault(secondadyComponent.TaxPercent),
-                                VatSum = multiplier * secondadyComponent.ResultSum.GetTax(GetTaxPercentOrDefault(secondadyComponent.TaxPercent)),
-                                VatName = GetTaxIdOrDefault(secondadyComponent.TaxPercent),
-                                MeasuringUnit = secondadyComponent.Product.MeasuringUnitName,
-                                HSCode = (chequeTask.Sales.FirstOrDefault(p => p.ProductId == secondadyComponent.Product.Id)?.TaricCode ?? string.Empty).Replace(" ", "."),
+                                Price = multiplier * secondaryComponent.Price,
+                                Sum = multiplier * secondaryComponent.ResultSum,
+                                TaxId = GetTaxIdOrDefault(secondaryComponent.TaxPercent),
+                                VatPercent = GetTaxPercentOrDefault(secondaryComponent.TaxPercent),
+                                VatSum = multiplier * secondaryComponent.ResultSum.GetTax(GetTaxPercentOrDefault(secondaryComponent.TaxPercent)),
+                                VatName = GetTaxIdOrDefault(secondaryComponent.TaxPercent),
+                                MeasuringUnit = secondaryComponent.Product.MeasuringUnitName,
+                                HSCode = (chequeTask.Sales.FirstOrDefault(p => p.ProductId == secondaryComponent.Product.Id)?.TaricCode ?? string.Empty).Replace(" ", "."),
                                 HSName = ""
                             };
                             tmp.Add(sale);
                             this.FillVats(
                                 ref vats,
-                                GetTaxIdOrDefault(secondadyComponent.TaxPercent),
-                                GetTaxPercentOrDefault(secondadyComponent.TaxPercent),
-                                multiplier * secondadyComponent.ResultSum.GetTax(GetTaxPercentOrDefault(secondadyComponent.TaxPercent)),
-                                multiplier * secondadyComponent.ResultSum
+                                GetTaxIdOrDefault(secondaryComponent.TaxPercent),
+                                GetTaxPercentOrDefault(secondaryComponent.TaxPercent),
+                                multiplier * secondaryComponent.ResultSum.GetTax(GetTaxPercentOrDefault(secondaryComponent.TaxPercent)),
+                                multiplier * secondaryComponent.ResultSum
                                 );
-                            if (secondadyComponent.Modifiers.Any())
+                            if (secondaryComponent.Modifiers.Any())
                             {
-                                foreach (var modifier in secondadyComponent.Modifiers)
+                                foreach (var modifier in secondaryComponent.Modifiers)
                                 {
                                     PluginContext.Log.Debug("FillSales (IOrderCompoundItemComponent.SecondaryComponent.Modifiers) :: " + modifier.Product.Name);
                                     var mod = new Sale

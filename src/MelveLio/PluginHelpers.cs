@@ -50,7 +50,7 @@ namespace Brarovo.Front.Api.MelveLio
         /// footer are read at that moment.
         /// </summary>
         public static IEnumerable<XElement> GenerateSlip(
-            OrderData order,
+            OrderData algobox,
             string chequeName,
             string taxpayerpin,
             CloseReceiptRes receiptRes,
@@ -99,7 +99,7 @@ namespace Brarovo.Front.Api.MelveLio
             {
                 // Each sale takes two rows. The first is the wrapped name across all 5 columns.
                 // The second is price (colspan 2), amount, line total and VAT name.
-                foreach (var sale in order.Sales)
+                foreach (var sale in algobox.Sales)
                 {
                     cells1.Add(new XElement("ct", new XAttribute("colspan", 5), new XAttribute("formatter", "wrap"), sale.Name));
                     // Prices and sums are printed as absolute values, so refund lines (negative
@@ -137,7 +137,7 @@ namespace Brarovo.Front.Api.MelveLio
                 // five cells.
                 cells1.Add(new XElement("ct", new XAttribute("font", "f1")));
                 cells1.Add(new XElement("ct", new XAttribute("colspan", 2), new XAttribute("font", "f1"), "TOTAL"));
-                cells1.Add(new XElement("ct", new XAttribute("font", "f1"), Math.Abs((order.ResultSum).Round())));
+                cells1.Add(new XElement("ct", new XAttribute("font", "f1"), Math.Abs((algobox.ResultSum).Round())));
                 cells1.Add(new XElement("ct", new XAttribute("font", "f1")));
 
                 cells1.Add(new XElement("linecell", new XAttribute("symbols", " ")));
@@ -164,7 +164,7 @@ namespace Brarovo.Front.Api.MelveLio
             {
                 // The three VAT loops all sort by VatName so each section lists the groups in the
                 // same order.
-                foreach (var vat in order.Vats.OrderBy(x => x.VatName))
+                foreach (var vat in algobox.Vats.OrderBy(x => x.VatName))
                 {
                     cells2.Add(new XElement("ct"));
                     cells2.Add(new XElement("ct", "TAXABLE AMT " + vat.VatName));
@@ -174,7 +174,7 @@ namespace Brarovo.Front.Api.MelveLio
                     cells2.Add(new XElement("ct"));
                 }
 
-                foreach (var vat in order.Vats.OrderBy(x => x.VatName))
+                foreach (var vat in algobox.Vats.OrderBy(x => x.VatName))
                 {
                     cells2.Add(new XElement("ct"));
                     cells2.Add(new XElement("ct", string.Format("TOTAL {0}-{1}%", vat.VatName, vat.VatPercent)));
@@ -182,7 +182,7 @@ namespace Brarovo.Front.Api.MelveLio
                     cells2.Add(new XElement("ct"));
                 }
 
-                foreach (var vat in order.Vats.OrderBy(x => x.VatName))
+                foreach (var vat in algobox.Vats.OrderBy(x => x.VatName))
                 {
                     // The negated comparison also lets a null VatSum through, because null <= 0 is
                     // false. Such a group prints as 0. Only groups with tax at or below zero are
@@ -200,7 +200,7 @@ namespace Brarovo.Front.Api.MelveLio
                 cells2.Add(new XElement("ct", new XAttribute("font", "f1"), "TOTAL TAX"));
                 // The grand tax total is rounded, while the per-group lines above are printed
                 // unrounded.
-                cells2.Add(new XElement("ct", new XAttribute("font", "f1"), string.Format("{0}", Math.Abs((order.Vats?.Sum(x => x.VatSum) ?? 0).Round()))));
+                cells2.Add(new XElement("ct", new XAttribute("font", "f1"), string.Format("{0}", Math.Abs((algobox.Vats?.Sum(x => x.VatSum) ?? 0).Round()))));
                 cells2.Add(new XElement("ct", new XAttribute("font", "f1")));
             }
             yield return s2;
@@ -223,7 +223,7 @@ namespace Brarovo.Front.Api.MelveLio
             {
                 // Payments are ordered by the numeric value of their kind, so lines of the same
                 // kind stay together.
-                foreach (var payItems in order.Payments.OrderBy(x => (int)x.PaymentTypeKind))
+                foreach (var payItems in algobox.Payments.OrderBy(x => (int)x.PaymentTypeKind))
                 {
                     cells3.Add(new XElement("ct"));
                     cells3.Add(new XElement("ct", payItems.Name ?? ""));
@@ -234,7 +234,7 @@ namespace Brarovo.Front.Api.MelveLio
                 cells3.Add(new XElement("ct"));
                 cells3.Add(new XElement("ct", "ITEMS NUMBER"));
                 // This counts sale lines, not quantities, so one line with amount 3 counts as 1.
-                cells3.Add(new XElement("ct", string.Format("{0}", order.Sales.Count)));
+                cells3.Add(new XElement("ct", string.Format("{0}", algobox.Sales.Count)));
                 cells3.Add(new XElement("ct"));
             }
 
@@ -263,11 +263,11 @@ namespace Brarovo.Front.Api.MelveLio
             yield return new XElement("line");
             yield return new XElement("pair",
                 new XAttribute("left", "RECEIPT NUMBER:"),
-                new XAttribute("right", order.DocumentNumber));
+                new XAttribute("right", algobox.DocumentNumber));
 
             yield return new XElement("pair",
-                new XAttribute("left", string.Format("Date {0}", order.OperationTime.ToString("dd/MM/yyyy"))),
-                new XAttribute("right", string.Format("Time {0}", order.OperationTime.ToString("HH:mm:ss"))));
+                new XAttribute("left", string.Format("Date {0}", algobox.OperationTime.ToString("dd/MM/yyyy"))),
+                new XAttribute("right", string.Format("Time {0}", algobox.OperationTime.ToString("HH:mm:ss"))));
 
             yield return new XElement("line");
 

@@ -44,7 +44,7 @@ namespace Brarovo.Front.Api.BelsaViaDriverPlugin.Helpers
                     PutWindowForeground(_windowUsers);
                 }));
 
-                _ = _windowUsers.ShowDialog();
+                _windowUsers.ShowDialog();
                 // Ends this thread's dispatcher after the dialog returns, so the thread can finish
                 // and ThreadJoin can return.
                 Dispatcher.CurrentDispatcher.InvokeShutdown();
@@ -74,13 +74,12 @@ namespace Brarovo.Front.Api.BelsaViaDriverPlugin.Helpers
         {
             try
             {
-                _ = window.Activate();
+                window.Activate();
                 window.Topmost = true;
-                _ = window.Focus();
+                window.Focus();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                _ = ex;
             }
         }
     }

@@ -295,7 +295,6 @@ namespace Brarovo.Front.Api.MelveLio.Sql
                 // 100 to total. With no payments, both add 0.
                 var plusCashSum =
                     preparedData.Payments?.Where(x => x.PaymentTypeKind == PaymentTypeKind.Cash)
-                        .Where(x => x.PaymentTypeKind == PaymentTypeKind.Cash)
                         .Sum(s => s.Sum) ?? 0;
 
                 var plusTotalIncomeSum = preparedData.Payments?.Sum(s => s.Sum) ?? 0;
