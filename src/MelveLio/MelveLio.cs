@@ -9,7 +9,7 @@ using SQLCompact;
 namespace Brarovo.Front.Api.MelveLio {
     [PluginLicenseModuleId(21049501)]
     public sealed class MelveLio : IFrontPlugin, IDisposable {
-        private List<IDisposable> subscribtions;
+        private List<IDisposable> subscriptions;
 
         /// <summary>
         /// With both arguments null the host terminal's current settings are read instead, so a
@@ -42,17 +42,17 @@ namespace Brarovo.Front.Api.MelveLio {
             CultureInfo.DefaultThreadCurrentUICulture = hostTerminalCulture;
             CultureInfo.DefaultThreadCurrentCulture = hostTerminalCulture;
 
-            subscribtions = new List<IDisposable>();
+            subscriptions = new List<IDisposable>();
             var cashRegisterFactory = new TremolCashRegisterFactory();
 
             try {
                 // Subscribed before factory registration, so a failed registration still leaves
                 // this subscription in the list for Dispose to release.
-                subscribtions.Add(PluginContext.Notifications.CurrentCultureChanged.Subscribe(x => {
+                subscriptions.Add(PluginContext.Notifications.CurrentCultureChanged.Subscribe(x => {
                     ReinitializeCultureSubscribe(x.Item1, x.Item2);
                 }));
 
-                subscribtions.Add(PluginContext.Operations.RegisterCashRegisterFactory(cashRegisterFactory));
+                subscriptions.Add(PluginContext.Operations.RegisterCashRegisterFactory(cashRegisterFactory));
             } catch (LicenseRestrictionException ex) {
                 PluginContext.Log.Warn(ex.Message);
                 // The constructor returns after Shutdown, so the success log below runs only when
@@ -70,9 +70,9 @@ namespace Brarovo.Front.Api.MelveLio {
         public void Dispose() {
             // Null check guards against Dispose running when the constructor threw before the list
             // was created.
-            if(subscribtions != null)
+            if(subscriptions != null)
             {
-                foreach(var sub in subscribtions)
+                foreach(var sub in subscriptions)
                 {
                     sub.Dispose();
                 }

@@ -112,7 +112,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
                 // get item tax group
                 var vatClass = SalesHelper.GetTaxGroup(chequeTask, "Б", sale);
                 // Part Name Sale;
-                SalesHelper.PartName(sale.Name, out string firstPartName, out string secondPartName, MAX_LENGHT_IN_LINE);
+                SalesHelper.PartName(sale.Name, out string firstPartName, out string secondPartName, MAX_LENGTH_IN_LINE);
 
                 // Without a prepayment, each item gets only its own discount sum and percent. The
                 // pooled total is then not used.
@@ -133,7 +133,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
                 }
                 // Names longer than one line are split. The remainder is printed as text after the
                 // item line.
-                if (sale.Name.Length > MAX_LENGHT_IN_LINE)
+                if (sale.Name.Length > MAX_LENGTH_IN_LINE)
                 {
                     FiscalCommand(() => ExecuteCommands.PrintTextAfterTotal(fP, secondPartName));//последняя часть надписи чека  
                 }

@@ -34,7 +34,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
     internal sealed partial class TremolCashRegister : ICashRegister
     {
         // Максимальная длина строки из всех символов с учетом пробелов, для рассчетов
-        private const int MAX_LENGHT_IN_LINE = 34;
+        private const int MAX_LENGTH_IN_LINE = 34;
         /// <summary>
         /// Local address, HTTP scheme and port; the Tremol core process named in FR_PROCESS_NAME is
         /// expected to listen here.
@@ -53,7 +53,7 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
         /// <summary>
         /// Percentage discount value used when no other value is given.
         /// </summary>
-        private const int PRECENTAGE_DISCOUNT_DEVAULT = 0;
+        private const int PERCENTAGE_DISCOUNT_DEFAULT = 0;
         /// <summary>
         /// VAT group letter used for partial payments by default.
         /// </summary>
@@ -259,15 +259,15 @@ namespace Brarovo.Front.Api.TremolCashRegister.TremolCashRegister
             {
                 ExecuteCommands.ReceivedOnAccount_PaidOut(fP, OPER_NUMB, OPER_PASS, cash, TremolCashRegisterTypes.PrintAvailability.Yes, "Out");
             }
-            catch (SException exeption)
+            catch (SException exception)
             {
-                PluginContext.Log.Error($"{MethodBase.GetCurrentMethod().Name} ::", exeption);
-                HandleException.Exception(exeption);
-                PluginContext.Operations.AddWarningMessage("ERROR :" + exeption.Message, "TremolCashRegisterDriverPlugin", null);
+                PluginContext.Log.Error($"{MethodBase.GetCurrentMethod().Name} ::", exception);
+                HandleException.Exception(exception);
+                PluginContext.Operations.AddWarningMessage("ERROR :" + exception.Message, "TremolCashRegisterDriverPlugin", null);
             }
-            catch (System.Exception exeption)
+            catch (System.Exception exception)
             {
-                PluginContext.Log.Error($"{MethodBase.GetCurrentMethod().Name} ::", exeption);
+                PluginContext.Log.Error($"{MethodBase.GetCurrentMethod().Name} ::", exception);
                 throw new PaymentActionFailedException(Resource.ResourceManager.GetString("CommandNotExecutedString"), false);
             }
 
